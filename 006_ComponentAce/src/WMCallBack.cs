@@ -1,0 +1,12 @@
+public delegate void WMCallBackBool(bool value);
+public delegate void WMCallBackCommon(string err, object obj);
+public delegate void WMCallBackDic(System.Collections.Generic.Dictionary<string, object> dic);
+public delegate void WMCallBackDicStringString(System.Collections.Generic.Dictionary<string, string> dic);
+public delegate void WMCallBackFloat(float value);
+public delegate void WMCallBackInt(int value);
+public delegate void WMCallBackLst(System.Collections.Generic.List<object> objs);
+public delegate void WMCallBackObject(UnityEngine.Object obj);
+public delegate void WMCallBackobject(object obj);
+public delegate void WMCallBackString(string value);
+public delegate void WMCallBackVector3(UnityEngine.Vector3 value);
+public delegate void WMCallBackVoid();

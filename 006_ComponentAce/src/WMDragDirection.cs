@@ -1,0 +1,6 @@
+public enum WMDragDirection
+{
+    AllDirection,
+    Horizontal,
+    Vertical
+}
