@@ -38,6 +38,11 @@ public static class WMResources
         return _loading.Load(path, type);
     }
 
+    public static T Load<T>(string path) where T : Object
+    {
+        return _loading.Load(path, typeof(T)) as T;
+    }
+
     public static WMResourceRequest LoadAsync(string path)
     {
         return _loading.LoadAsync(path);

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using System;
-using RpcCommon;
+using static RpcCommon;
 
 public class PingData {
     public int time;

@@ -1,4 +1,4 @@
-using WMUtils;
+using static WMUtils;
 using UnityEngine;
 
 #if NET_4_6
@@ -55,7 +55,7 @@ public class RpcCommon
     /// </summary>
     /// <param name="encryptBytes"></param>
     /// <returns></returns>
-    static byte[] EDDecrypt(Byte[] encryptBytes)
+    public static byte[] EDDecrypt(Byte[] encryptBytes)
     {
         byte[] rgbKey = Keys;
         byte[] rgbIV = Keys;

@@ -53,7 +53,7 @@ public class RpcHttpPing : MonoBehaviour
 
         while (alreadyPingTimes < TotalPingTimes)
         {
-            httPing(WMUtils.WMUtils.GetTimeStamp(false), httpHost, httpPort, device);
+            httPing(WMUtils.GetTimeStamp(false), httpHost, httpPort, device);
             yield return new WaitForSeconds(IntervalTimes);
             alreadyPingTimes++;
         }
@@ -68,7 +68,7 @@ public class RpcHttpPing : MonoBehaviour
         _setNetProgress(0.53f, WMLanguageBuiltin.GetLoadedString(WMLanguageBuiltin.checkingLine));
         RpcClient.inst.RpcHttpWithOutInit(httpHost, httpPort, RpcCommon.RPC_PING_HTTP, null, true,false, (object rst) =>
         {
-            long endTimeStamp = WMUtils.WMUtils.GetTimeStamp(false);
+            long endTimeStamp = WMUtils.GetTimeStamp(false);
             if (endTimeStamp - begainTimeStamp < TimeOut)
             {
                 dicListPingHttps[device].Add(endTimeStamp - begainTimeStamp);

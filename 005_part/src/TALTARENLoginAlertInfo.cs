@@ -55,7 +55,7 @@ public class TALTARENLoginAlertInfo : MonoBehaviour {
         }));
     }
 
-	public static void Show(string info,WMCallBackVoid onClick)
+	public static void Show(string info,WMCallBackVoid onClick = null)
     {
         if(_inst == null)
         {

@@ -89,7 +89,7 @@ public class WMDragCtrl : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
         _isDropToOther = false;
 
         // 处理拖动方向
-        if (_dragDirection == WMDragDirection.ALL)
+        if (_dragDirection == WMDragDirection.AllDirection)
         {
             BeginDrag(eventData);
         }

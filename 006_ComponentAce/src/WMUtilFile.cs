@@ -8,7 +8,6 @@
  */
 using System.IO;
 using UnityEngine;
-using UnityEngine.Networking;
 using System.Security.Cryptography;
 using System;
 using System.Text;
