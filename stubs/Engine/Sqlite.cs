@@ -8,7 +8,11 @@ namespace Mono.Data.Sqlite
     public class SqliteConnection : IDisposable
     {
         internal readonly Ms.SqliteConnection inner;
-        public SqliteConnection(string connectionString) { inner = new Ms.SqliteConnection(connectionString); }
+        // Mono's provider keeps no pool: closing a connection really closes the database.
+        public SqliteConnection(string connectionString)
+        {
+            inner = new Ms.SqliteConnection(new Ms.SqliteConnectionStringBuilder(connectionString) { Pooling = false }.ToString());
+        }
         public void Open() { inner.Open(); }
         public void Close() { inner.Close(); }
         public void Dispose() { inner.Dispose(); }

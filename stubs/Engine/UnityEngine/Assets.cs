@@ -160,6 +160,7 @@ namespace UnityEngine
                 var rel = Path.GetRelativePath(path, f).Replace('\\', '/');
                 bundle.files["Assets/ResourcesHot/" + rel] = f;
                 bundle.files[Path.GetFileName(f)] = f;
+                bundle.files[Path.GetFileNameWithoutExtension(f)] = f;
             }
             return bundle;
         }
