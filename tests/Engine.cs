@@ -32,7 +32,7 @@ public abstract class EngineTest : IDisposable
 
     protected static bool Logged(string text) { foreach (var l in EngineHost.Log) if (l.Contains(text)) return true; return false; }
 
-    public void Dispose()
+    public virtual void Dispose()
     {
         EngineHost.Reset();
         try { Directory.Delete(Temp, true); } catch (IOException) { }

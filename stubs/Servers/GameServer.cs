@@ -1,6 +1,7 @@
 // Stand-in for the game's server (a game's server is not rebuilt): just what RpcClient talks to. Over
 // HTTP it answers the version request with its own connector lines and the HTTP ping, and any other
-// command through a handler its caller registered, echoing the data where there is none. Its TCP
+// command through a handler its caller registered, echoing the data where there is none (and a
+// post that is no RPC, whole); other paths are not found. Its TCP
 // connector speaks the protocol of TcpDefine.cs and WMTcpClient.cs: heartbeats, RPC answers, shard
 // reassembly, broadcasts and server requests, and it can drop its connections.
 using System;
@@ -74,7 +75,11 @@ namespace StandIns
 
         protected override void Answer(HttpListenerRequest request, string body, HttpListenerResponse response)
         {
-            var req = (Dictionary<string, object>)WMJson.Deserialize(body);
+            if (request.Url.AbsolutePath != "/") { response.StatusCode = 404; return; }
+            Dictionary<string, object> req = null;
+            try { req = WMJson.Deserialize(body) as Dictionary<string, object>; }
+            catch (Exception) { }
+            if (req == null || !req.ContainsKey("rpcCmd")) { Write(response, body); return; }   // plain posts are echoed
             var cmd = req["rpcCmd"].ToString();
             string errmsg = "";
             object data;
