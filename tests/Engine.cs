@@ -30,6 +30,12 @@ public abstract class EngineTest : IDisposable
 
     protected static void Frames(int n, float seconds = 1f / 60f) { for (int i = 0; i < n; i++) EngineHost.Step(seconds); }
 
+    protected static T Find<T>() where T : Component
+    {
+        foreach (var g in EngineHost.Objects) { var c = g.GetComponent<T>(); if (c != null) return c; }
+        return null;
+    }
+
     protected static bool Logged(string text) { foreach (var l in EngineHost.Log) if (l.Contains(text)) return true; return false; }
 
     public virtual void Dispose()

@@ -108,7 +108,7 @@ namespace StandIns
                 try { c = await tcp.AcceptTcpClientAsync(); }
                 catch (Exception) { return; }
                 lock (clients) clients.Add(c);
-                _ = Task.Run(() => Read(c));
+                new Thread(() => Read(c)) { IsBackground = true }.Start();   // blocking reads keep off the thread pool
             }
         }
 

@@ -30,7 +30,7 @@ namespace StandIns
         protected override void Answer(HttpListenerRequest request, string body, HttpListenerResponse response)
         {
             var path = request.Url.AbsolutePath;
-            Requests.Enqueue(request.Url.PathAndQuery + (request.Headers["Referer"] != null ? " Referer:" + request.Headers["Referer"] : ""));
+            Requests.Enqueue(request.RawUrl + (request.Headers["Referer"] != null ? " Referer:" + request.Headers["Referer"] : ""));
             var cmd = path.StartsWith("/rpc/") ? path.Substring(5) : path;
             string onClose = Url + "/rpc/taltaren.index.onClose";
             if (request.HttpMethod == "GET")

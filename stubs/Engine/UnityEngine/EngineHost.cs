@@ -21,6 +21,8 @@ namespace UnityEngine
         public static event Action<float, float> AfterUpdate;
 
         internal static void Register(GameObject g) { objects.Add(g); }
+        /// <summary>The live objects of the scene, oldest first.</summary>
+        public static IReadOnlyList<GameObject> Objects { get { return objects.Where(g => !g.destroyed).ToList(); } }
         internal static void Unregister(GameObject g) { objects.Remove(g); }
 
         /// <summary>The Application.dataPath; Resources.Load searches the folders named Resources below it.</summary>
@@ -59,15 +61,19 @@ namespace UnityEngine
             return objects.ToList().Where(g => !g.destroyed).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
         }
 
-        /// <summary>Steps frames of 1/60 s until done() is true; false when timeoutSeconds of frames ran out first.</summary>
+        /// <summary>Steps frames as the clock runs, as a player does, until done() is true; false when
+        /// timeoutSeconds ran out first.</summary>
         public static bool RunUntil(Func<bool> done, float timeoutSeconds)
         {
-            var end = DateTime.UtcNow.AddSeconds(timeoutSeconds);
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            double last = 0;
             while (!done())
             {
-                if (DateTime.UtcNow > end) return false;
-                Step(1f / 60f);
-                System.Threading.Thread.Sleep(1);
+                if (clock.Elapsed.TotalSeconds > timeoutSeconds) return false;
+                System.Threading.Thread.Sleep(5);
+                double now = clock.Elapsed.TotalSeconds;
+                Step((float)Math.Min(now - last, 0.1));
+                last = now;
             }
             return true;
         }
