@@ -27,7 +27,7 @@ public class WMWebViewInterface : MonoBehaviour
     }
 
     static readonly HttpClient client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
-    readonly ConcurrentQueue<string> started = new ConcurrentQueue<string>();
+    readonly ConcurrentQueue<string> pages = new ConcurrentQueue<string>();
     readonly Dictionary<string, string> headers = new Dictionary<string, string>();
     Action _onClosed;
     Action<string> _onPageStarted;
@@ -50,7 +50,7 @@ public class WMWebViewInterface : MonoBehaviour
         {
             for (int hops = 0; hops < 10 && url != null && session == _session; hops++)
             {
-                started.Enqueue(url);
+                pages.Enqueue(url);
                 if (!url.StartsWith("http://") && !url.StartsWith("https://")) return;
                 try
                 {
@@ -69,7 +69,7 @@ public class WMWebViewInterface : MonoBehaviour
     {
         _session++;
         isOpen = false;
-        while (started.TryDequeue(out _)) { }
+        while (pages.TryDequeue(out _)) { }
         _onClosed?.Invoke();
     }
 
@@ -77,6 +77,6 @@ public class WMWebViewInterface : MonoBehaviour
 
     void Update()
     {
-        while (isOpen && started.TryDequeue(out var url)) _onPageStarted?.Invoke(url);
+        while (isOpen && pages.TryDequeue(out var url)) _onPageStarted?.Invoke(url);
     }
 }

@@ -38,7 +38,9 @@ namespace UnityEngine
         /// <summary>Every line Debug.Log, LogWarning and LogError wrote, oldest first.</summary>
         public static IReadOnlyList<string> Log { get { lock (log) return log.ToList(); } }
         public static void ClearLog() { lock (log) log.Clear(); }
-        internal static void Write(string line) { lock (log) log.Add(line); Console.WriteLine(line); }
+        /// <summary>Whether Debug.Log* also write to the console (they are kept in Log either way).</summary>
+        public static bool LogToConsole { get; set; } = true;
+        internal static void Write(string line) { lock (log) log.Add(line); if (LogToConsole) Console.WriteLine(line); }
 
         /// <summary>Makes Input.GetKeyDown(key) true during the next frame.</summary>
         public static void PressKey(KeyCode key) { keysDown.Add(key); }
