@@ -134,11 +134,15 @@ public class UiTests : EngineTest
             var anim = Animated(type, canvas.transform);
             anim.IsWordSpace = type != WMUIAnimation.AnimationType.DownIn;
             anim.IsOutOfScreen = type == WMUIAnimation.AnimationType.LeftIn;
+            anim.IsUseDoTweenEase = type != WMUIAnimation.AnimationType.TopIn;   // TopIn follows its AnimationCurve
+            if (type == WMUIAnimation.AnimationType.RightIn) anim.Delay = 0.2f;
             anim.SetAnimationFinishCallBack(() => finished.Add(anim.name));
             anim.PlayAnimation();
             all.Add(anim);
         }
-        Frames(1);
+        var rightStart = all[3].transform.localPosition;
+        Frames(6);
+        Assert.Equal(rightStart, all[3].transform.localPosition);
         Assert.NotEqual(new Vector3(10, 20, 0), all[2].transform.localPosition);
         Assert.NotEqual(Vector3.one, all[0].transform.localScale);
         Frames(40);

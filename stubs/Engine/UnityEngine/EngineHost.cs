@@ -94,7 +94,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float timeScale { get; set; } = 1;
@@ -104,7 +103,6 @@ namespace UnityEngine
             frameCount++;
             unscaledDeltaTime = seconds;
             deltaTime = seconds * timeScale;
-            unscaledTime += seconds;
             time += deltaTime;
         }
     }
@@ -157,8 +155,6 @@ namespace UnityEngine
         {
             return Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number ? v.GetInt32() : defaultValue;
         }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(Values)); }
     }
 

@@ -152,7 +152,6 @@ namespace UnityEngine
         public static int Max(int a, int b) { return Math.Max(a, b); }
         public static float Max(float a, float b) { return Math.Max(a, b); }
         public static float Sin(float f) { return (float)Math.Sin(f); }
-        public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp(t, 0, 1); }
     }
 
     public static class Random

@@ -148,12 +148,6 @@ namespace UnityEngine
             routine.Stop();
             coroutines.Remove(routine);
         }
-
-        public void StopAllCoroutines()
-        {
-            foreach (var c in coroutines.ToArray()) c.Stop();
-            coroutines.Clear();
-        }
     }
 
     /// <summary>Copies the serialized fields of a component as Unity's Instantiate does.</summary>

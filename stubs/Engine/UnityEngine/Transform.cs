@@ -59,7 +59,6 @@ namespace UnityEngine
 
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
-        public Transform root { get { return m_Parent == null ? this : m_Parent.root; } }
 
         public Transform Find(string n)
         {
@@ -75,7 +74,6 @@ namespace UnityEngine
         }
 
         List<Transform> Siblings { get { return m_Parent != null ? m_Parent.children : new List<Transform> { this }; } }
-        public int GetSiblingIndex() { return Siblings.IndexOf(this); }
         public void SetSiblingIndex(int index)
         {
             var list = Siblings;
@@ -147,7 +145,6 @@ namespace UnityEngine
         public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
         public Vector2 anchorMin { get { return m_AnchorMin; } set { m_AnchorMin = value; } }
         public Vector2 anchorMax { get { return m_AnchorMax; } set { m_AnchorMax = value; } }
-        public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
         public Vector2 anchoredPosition
         {
             get { return new Vector2(m_LocalPosition.x, m_LocalPosition.y); }
