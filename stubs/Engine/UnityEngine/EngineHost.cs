@@ -18,7 +18,7 @@ namespace UnityEngine
         static readonly List<string> log = new List<string>();
 
         /// <summary>Called after each frame's Update: DOTween's stand-in moves its tweens here.</summary>
-        public static event Action<float, float> AfterUpdate;
+        internal static event Action<float, float> AfterUpdate;
 
         internal static void Register(GameObject g) { objects.Add(g); }
         /// <summary>The live objects of the scene, oldest first.</summary>
