@@ -10,13 +10,9 @@ public class AlertTests : EngineTest
 
     public AlertTests()
     {
-        var go = new GameObject("Canvas");
-        go.AddComponent<RectTransform>();
-        canvas = go.AddComponent<Canvas>();
+        canvas = NewCanvas();
         AlertManager.DefaultCanvas = canvas;
     }
-
-    static void Click(Component root, string path) { root.transform.Find(path).GetComponent<Button>().onClick.Invoke(); }
 
     [Fact]
     public void MiniBoxesRiseFadeAndGo()

@@ -30,6 +30,19 @@ public abstract class EngineTest : IDisposable
 
     protected static void Frames(int n, float seconds = 1f / 60f) { for (int i = 0; i < n; i++) EngineHost.Step(seconds); }
 
+    protected static Canvas NewCanvas()
+    {
+        var go = new GameObject("Canvas");
+        go.AddComponent<RectTransform>();
+        return go.AddComponent<Canvas>();
+    }
+
+    /// <summary>Clicks the Button at path below root ("" the root itself), as a player's click does.</summary>
+    protected static void Click(Component root, string path)
+    {
+        (path == "" ? root.transform : root.transform.Find(path)).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+    }
+
     protected static T Find<T>() where T : Component
     {
         foreach (var g in EngineHost.Objects) { var c = g.GetComponent<T>(); if (c != null) return c; }

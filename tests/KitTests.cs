@@ -22,9 +22,7 @@ public class KitTests : EngineTest
 
     public KitTests()
     {
-        var canvas = new GameObject("Canvas");
-        canvas.AddComponent<RectTransform>();
-        AlertManager.DefaultCanvas = canvas.AddComponent<Canvas>();
+        AlertManager.DefaultCanvas = NewCanvas();
         // The kit keeps its settings for the whole game; a test's fresh game needs them cleared.
         foreach (var name in new[] { "_inited", "_appId", "_language", "_needOtherGames", "_useUGUI", "_onLogoutSuccess" })
         {
@@ -42,7 +40,6 @@ public class KitTests : EngineTest
 
     void Init() { TALTAREN.Init(sdk.Url, "1001", "en"); }
     static bool Loading { get { return AlertLoading.GetInstance().gameObject.activeSelf; } }
-    static void Click(Component root, string path) { (path == "" ? root.transform : root.transform.Find(path)).GetComponent<Button>().onClick.Invoke(); }
     static string BoxText { get { var box = AlertBox.GetInstance(); return box.gameObject.activeSelf ? box.LabelContent.text : null; } }
     static LoginResultData User(bool guest, string phone, string mail) { return new LoginResultData("bob", false, guest, true, phone, mail, true, true, 20, false); }
     void Done(int errcode, string errmsg, string uid) { results.Add(errcode + ":" + uid); }

@@ -22,7 +22,7 @@ namespace UnityEngine
 
         internal static void Register(GameObject g) { objects.Add(g); }
         /// <summary>The live objects of the scene, oldest first.</summary>
-        public static IReadOnlyList<GameObject> Objects { get { return objects.Where(g => !g.destroyed).ToList(); } }
+        public static IReadOnlyList<GameObject> Objects { get { return objects.ToList(); } }
         internal static void Unregister(GameObject g) { objects.Remove(g); }
 
         /// <summary>The Application.dataPath; Resources.Load searches the folders named Resources below it.</summary>
@@ -49,18 +49,24 @@ namespace UnityEngine
         public static void Step(float seconds)
         {
             Time.Advance(seconds);
-            foreach (var mb in Behaviours()) if (!mb.started && mb.isActiveAndEnabled && !mb.destroyed) { mb.started = true; mb.Call("Start"); }
-            foreach (var mb in Behaviours()) if (mb.started && mb.isActiveAndEnabled && !mb.destroyed) mb.Call("FixedUpdate");
-            foreach (var mb in Behaviours()) if (mb.started && mb.isActiveAndEnabled && !mb.destroyed) mb.Call("Update");
+            Send("Start");
+            Send("FixedUpdate");
+            Send("Update");
             foreach (var c in waiting.ToList()) c.Resume();
             AfterUpdate?.Invoke(Time.deltaTime, Time.unscaledDeltaTime);
-            foreach (var mb in Behaviours()) if (mb.started && mb.isActiveAndEnabled && !mb.destroyed) mb.Call("LateUpdate");
+            Send("LateUpdate");
             keysDown.Clear();
         }
 
-        static List<MonoBehaviour> Behaviours()
+        /// <summary>Sends a frame message to each live, enabled behaviour; Start goes once, before the others.</summary>
+        static void Send(string message)
         {
-            return objects.ToList().Where(g => !g.destroyed).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
+            foreach (var mb in objects.ToList().SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList())
+            {
+                if (mb.destroyed || !mb.isActiveAndEnabled || mb.started != (message != "Start")) continue;
+                mb.started = true;
+                mb.Call(message);
+            }
         }
 
         /// <summary>Steps frames as the clock runs, as a player does, until done() is true; false when
