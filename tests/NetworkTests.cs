@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using Encryptspace;
 using System.Threading;
 using StandIns;
 using UnityEngine;
@@ -127,7 +130,11 @@ public class NetworkTests : EngineTest
         Assert.True(EngineHost.RunUntil(() => answers.Count == 1, 10));
         Assert.Equal(new List<object> { "a", 2L }, answers[0]);
 
+        server.ConnectorTcpPort = 0;   // an HTTP-only connector: TCP requests report an error
         Connect();
+        Assert.Null(RpcClient.inst.Rpc("game.logic_shop.on_list", 1, null, e => errors.Add(e)));
+        Assert.Equal("ERROR: NOT CONNECTED", errors.Last());
+        errors.Clear();
         int waits = 0, hides = 0;
         RpcClient.inst.SetupWaitUI(t => { waits++; return "u"; }, u => hides++);
         RpcClient.inst.RpcHttp("game.logic_shop.on_list", 3L, a => answers.Add(a), e => errors.Add(e));
@@ -138,8 +145,8 @@ public class NetworkTests : EngineTest
         Assert.Equal(1, hides);
         server.Handle("game.logic_shop.on_buy", d => (RpcClient.SESSION_EXPIRED, null));
         RpcClient.inst.RpcHttp("game.logic_shop.on_buy", 1, null, e => errors.Add(e));
-        Assert.True(EngineHost.RunUntil(() => errors.Count == 2, 10));
-        Assert.Equal(RpcClient.SESSION_EXPIRED, errors[1]);
+        Assert.True(EngineHost.RunUntil(() => errors.Count == 1, 10));
+        Assert.Equal(RpcClient.SESSION_EXPIRED, errors[0]);
     }
 
     [Fact]
@@ -188,13 +195,84 @@ public class NetworkTests : EngineTest
     {
         Dictionary<string, PingData> seen = null;
         CountPing.inst.callback_getNowPingData = d => seen = d;
-        var areas = new Dictionary<string, RpcCommon.ConnectorAddress> { { "cn", new RpcCommon.ConnectorAddress { host = "127.0.0.1" } } };
+        var areas = new Dictionary<string, RpcCommon.ConnectorAddress>
+        {
+            { "eu", new RpcCommon.ConnectorAddress { host = "no-such-host.invalid" } },   // unresolvable: skipped
+            { "cn", new RpcCommon.ConnectorAddress { host = "127.0.0.1" } },
+        };
         CountPing.inst.init(areas, 3, 1, 2);
+        Assert.True(Logged("dns解析失败，host：no-such-host.invalid"));
         Assert.True(EngineHost.RunUntil(() => seen != null && seen.ContainsKey("cn"), 10));
         Assert.False(seen["cn"].isTimeOut);
         Assert.InRange(CountPing.inst.getAvgPingTime("cn"), 0, 100);
         Assert.Equal(-1, CountPing.inst.getAvgPingTime("am"));
-        Assert.Equal(1, CountPing.inst.m_ConnectorCount);
+        Assert.Equal(2, CountPing.inst.m_ConnectorCount);
+
+        var queue = ((Dictionary<string, Queue<PingData>>)typeof(CountPing).GetField("m_areaData", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(CountPing.inst))["cn"];
+        queue.Clear();
+        queue.Enqueue(new PingData { time = 10 });
+        queue.Enqueue(new PingData { time = -1, isTimeOut = true });
+        Assert.Equal(10, CountPing.inst.getAvgPingTime("cn"));   // timeouts are not averaged in
+    }
+
+    static byte[] HeartbeatPacket(byte compress, string text, bool badCheck = false)
+    {
+        var body = Encoding.UTF8.GetBytes(text);
+        var packet = new byte[16 + body.Length];
+        packet[0] = 102; packet[2] = compress; packet[5] = 0; packet[6] = 1;   // main 0, sub 1: heartbeat, not encrypted
+        BitConverter.GetBytes((uint)packet.Length).CopyTo(packet, 8);
+        body.CopyTo(packet, 16);
+        byte check = 171;
+        for (int i = 2; i < packet.Length; i++) check ^= packet[i];
+        packet[1] = badCheck ? (byte)(check ^ 1) : check;
+        return packet;
+    }
+
+    [Fact]
+    public void TcpClientReadsOnPastBadPackets()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var client = new EDTcpClient();
+        var connected = new System.Collections.Concurrent.ConcurrentQueue<string>();
+        var id = client.EDBeginConnect("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port, (cid, ok) => connected.Enqueue(cid + ok), (cid, d) => { }, (cid, e) => { });
+        using var peer = listener.AcceptTcpClient();
+        Assert.True(SpinWait.SpinUntil(() => connected.Contains(id + true), 5000));
+        var stream = peer.GetStream();
+        stream.Write(HeartbeatPacket(0, "1", true));
+        Assert.True(SpinWait.SpinUntil(() => Logged("错误的数据包校验码"), 5000));
+        stream.Write(HeartbeatPacket(1, "not zlib !").Concat(HeartbeatPacket(0, "12345")).ToArray());
+        Assert.True(SpinWait.SpinUntil(() => client.ServerTime == 12345, 5000));
+        Assert.True(Logged("解压失败"));
+        client.DestroyThis();
+        listener.Stop();
+
+        Assert.Equal(Encoding.UTF8.GetBytes("é").Select(b => (byte)(b + 5)).ToArray(), Encrypt.encrypt("é"));
+    }
+
+    [Fact]
+    public void TcpClientConnectAgainIgnoresTheEarlierAttempt()
+    {
+        var full = new TcpListener(IPAddress.Loopback, 0);   // never accepts: once its queue is full, connects wait
+        full.Start(1);
+        int fullPort = ((IPEndPoint)full.LocalEndpoint).Port;
+        var fillers = Enumerable.Range(0, 3).Select(_ => new TcpClient()).ToList();
+        foreach (var f in fillers) _ = f.ConnectAsync(IPAddress.Loopback, fullPort);
+        var good = new TcpListener(IPAddress.Loopback, 0);
+        good.Start();
+        var client = new EDTcpClient();
+        var results = new System.Collections.Concurrent.ConcurrentQueue<string>();
+        client.EDBeginConnect("127.0.0.1", fullPort, (cid, ok) => results.Enqueue(cid + ok), (cid, d) => { }, (cid, e) => { });
+        Thread.Sleep(100);
+        var id = client.EDBeginConnect("127.0.0.1", ((IPEndPoint)good.LocalEndpoint).Port, (cid, ok) => results.Enqueue(cid + ok), (cid, d) => { }, (cid, e) => { });
+        Assert.True(SpinWait.SpinUntil(() => results.Contains(id + true), 5000));
+        Thread.Sleep(200);
+        Assert.DoesNotContain(id + false, results);
+        Assert.True(client.isConnected);
+        client.DestroyThis();
+        fillers.ForEach(f => f.Dispose());
+        full.Stop();
+        good.Stop();
     }
 
     [Fact]

@@ -50,7 +50,12 @@ public class CountPing : MonoBehaviour {
         foreach( var item in m_dicCon ) {
             m_areaData[item.Key] = new Queue<PingData>();
 
-            System.Net.IPAddress[] ips = System.Net.Dns.GetHostAddresses( item.Value.host );
+            System.Net.IPAddress[] ips;
+            try {
+                ips = System.Net.Dns.GetHostAddresses( item.Value.host );
+            } catch( System.Net.Sockets.SocketException ) {
+                ips = new System.Net.IPAddress[0];
+            }
             string ip = null;
 
             foreach( var item1 in ips ) {
@@ -117,10 +122,15 @@ public class CountPing : MonoBehaviour {
             return -1;
         }
 
+        // 超时的ping（time为-1）不计入平均值；没有有效数据时返回-1
         float sumPingTime = 0;
-        foreach( var item in m_areaData[area] )
+        int count = 0;
+        foreach( var item in m_areaData[area] ) {
+            if( item.isTimeOut ) continue;
             sumPingTime += item.time;
+            count++;
+        }
 
-        return sumPingTime / m_areaData[area].Count;
+        return count > 0 ? sumPingTime / count : -1;
     }
 }

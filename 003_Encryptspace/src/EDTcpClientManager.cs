@@ -29,6 +29,12 @@ public class EDTcpClientManager : MonoBehaviour
         _port = 0;
         _isFirstConnected = true;
 
+        if (_tempCor != null) StopCoroutine(_tempCor);
+        if (_reconnectCor != null) StopCoroutine(_reconnectCor);
+        _tempCor = null;
+        _reconnectCor = null;
+        isReConnecting = false;
+
         ResetCallback();
 
         lock(lock_msg)
@@ -91,11 +97,11 @@ public class EDTcpClientManager : MonoBehaviour
             },
             ()=>{
                 if(onDisconnected != null) onDisconnected();
-                StartCoroutine(delayReconnect());
+                _reconnectCor = StartCoroutine(delayReconnect());
             },
             ()=>{
                 if(onDisconnected != null) onDisconnected();
-                StartCoroutine(delayReconnect());
+                _reconnectCor = StartCoroutine(delayReconnect());
             },
             (TcpReadData readData)=>{
                 if(onRead != null) onRead(readData);
@@ -109,6 +115,7 @@ public class EDTcpClientManager : MonoBehaviour
             );
     }
     bool isReConnecting = false;
+    Coroutine _reconnectCor;
     IEnumerator delayReconnect()
     {
         if (isReConnecting == true)

@@ -841,7 +841,7 @@ public class RpcClient : MonoBehaviour
             internelWaitUUID = SafeCallShowInfo("");
         }
 
-        if (!_tcpM.IsConnected)
+        if (_tcpM == null || !_tcpM.IsConnected)
         {
             Debug.LogError("ERROR！还没有连接成功！");
             ProcessResult(rpcCmd, internelWaitUUID, cbError, "ERROR: NOT CONNECTED");

@@ -79,9 +79,10 @@ public class RpcCommon
         string saveEnd = "";
         try
         {
-            FileStream fs = new FileStream(fullLocalPath, FileMode.Create);
-            fs.Write(bytes, 0, bytes.Length);
-            fs.Dispose();
+            using (FileStream fs = new FileStream(fullLocalPath, FileMode.Create))
+            {
+                fs.Write(bytes, 0, bytes.Length);
+            }
             return saveEnd;
         }
         catch (IOException e )

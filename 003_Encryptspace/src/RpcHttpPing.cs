@@ -90,6 +90,8 @@ public class RpcHttpPing : MonoBehaviour
         , RpcCommon.CallBackConnect cbSuccess, WMCallBackString cbError)
     {
         _dicCon = dicCon;
+        dicPingStates.Clear();
+        dicListPingHttps.Clear();
         _cbSuccess = cbSuccess;
         _cbError = cbError;
         _setNetProgress = setNetProgress;
@@ -186,7 +188,7 @@ public class RpcHttpPing : MonoBehaviour
         long miniAvgNum = 0;
         foreach (KeyValuePair<string, long> kvp in dicavg)
         {
-            if (miniAvgNum == 0)
+            if (miniAvgKey == "")
             {
                 miniAvgNum = kvp.Value;
                 miniAvgKey = kvp.Key;
@@ -261,7 +263,7 @@ public class RpcHttpPing : MonoBehaviour
             List<long> listAll = new List<long>();
             foreach (long val in kvp.Value)
             {
-                if (val < IntervalTimes * 1000)
+                if (val < TimeOut)
                 {
                     listAll.Add(val);
                 }

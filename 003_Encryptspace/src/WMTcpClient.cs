@@ -95,8 +95,10 @@ public class EDTcpClient
                 _workStream = null;
             }
             if( _tcp != null ) {
-                _tcp.Close();
+                // 先置空再关闭：关闭触发的旧连接回调不会被当作当前连接
+                TcpClient tcp = _tcp;
                 _tcp = null;
+                tcp.Close();
             }
         } catch( Exception e ) {
             _workStream = null;
@@ -222,7 +224,7 @@ public class EDTcpClient
     private void ConnectCallback(IAsyncResult ar) {
         Debug.Log( "call ConnectCallback" );
         if( (TcpClient)ar.AsyncState != _tcp ) {
-            safeConnected( false, "ConnectCallback：不是当前TCP" );
+            log( "ConnectCallback：不是当前TCP", 1 );
             return;
         }
 
@@ -346,7 +348,7 @@ public class EDTcpClient
                     if( code != checkCode ) { // 效验码错误
                         _recvSize = 0;
 						Debug.LogError("错误的数据包校验码:" + checkCode + "计算结果:" + code);
-						return;
+						break;
                     }
 
                     uint size = size1 - TcpDefine.TCP_HEADSIZE;
@@ -366,7 +368,7 @@ public class EDTcpClient
                             outStr = ZlibCompress.DecompressString( outStr );
                         } catch( Exception e ) {
                             Debug.LogError( "error！ 解压失败！错误消息： " + e.ToString() );
-                            return;
+                            continue;
                         }
                     }
 

@@ -27,6 +27,8 @@ namespace StandIns
         readonly Timer heartbeat;
 
         public int TcpPort { get; }
+        /// <summary>The TCP port the version request hands out; 0 gives an HTTP-only connector.</summary>
+        public int ConnectorTcpPort;
         /// <summary>"ok", or "fixing" to answer the version request with FixedNotice.</summary>
         public string Status = "ok";
         public string FixedNotice = "";
@@ -41,7 +43,7 @@ namespace StandIns
 
         public GameServer(int httpPort, int tcpPort, int heartbeatMs = 500) : base(httpPort)
         {
-            TcpPort = tcpPort;
+            TcpPort = ConnectorTcpPort = tcpPort;
             tcp = new TcpListener(IPAddress.Loopback, tcpPort);
             tcp.Start();
             Task.Run(Accept);
@@ -88,7 +90,7 @@ namespace StandIns
                 Commands.Enqueue(cmd);
                 var lines = new Dictionary<string, object>();
                 foreach (var line in Lines)
-                    lines[line] = new Dictionary<string, object> { { "connector_Host", "127.0.0.1" }, { "connector_TcpPort", TcpPort }, { "connector_WebPort", HttpPort } };
+                    lines[line] = new Dictionary<string, object> { { "connector_Host", "127.0.0.1" }, { "connector_TcpPort", ConnectorTcpPort }, { "connector_WebPort", HttpPort } };
                 data = new Dictionary<string, object> { { "status", Status }, { "fixedNotice", FixedNotice }, { "returnPingConfig", PingConfig }, { "DicConnectorInfo", lines } };
             }
             else if (cmd == "connector.logic_responseServer.on_PingByHttp")

@@ -7,11 +7,11 @@ namespace Encryptspace
     {
         public static byte[] encrypt(string s)
         {
-            Encoding asc = Encoding.ASCII;
-            byte[] asc2Bytes = new byte[s.Length];
-            for (int i = 0; i < s.Length; ++i)
+            byte[] srcBytes = Encoding.UTF8.GetBytes(s);
+            byte[] asc2Bytes = new byte[srcBytes.Length];
+            for (int i = 0; i < srcBytes.Length; ++i)
             {
-                int asc2Byte = Convert.ToInt32(asc.GetBytes(s[i].ToString())[0]);
+                int asc2Byte = Convert.ToInt32(srcBytes[i]);
                 //此处便是加密关键了
                 asc2Byte += 5;
                 asc2Bytes[i] = Convert.ToByte(asc2Byte);
