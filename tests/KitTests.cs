@@ -91,6 +91,41 @@ public class KitTests : EngineTest
         TALTAREN.Logon(false, Done, null);
         Assert.True(EngineHost.RunUntil(() => Logged("Scene 'WMSDKUICanvas' couldn't be loaded"), 10));
         Assert.Equal("Sign in", TALTARENTextLanguage.GetLang("LOGIN_TITLE"));
+
+        sdk.Dispose();   // the login type request fails: the caller still hears of it
+        TALTAREN.Logon(false, Done, null);
+        Assert.True(EngineHost.RunUntil(() => results.Count == 4, 10));
+        Assert.Equal("1002:", results[3]);
+    }
+
+    /// <summary>The SDK screens of the WMSDKUICanvas scene, built by hand: the scene is not in this build.</summary>
+    static WMSDKUIManager SdkScreens()
+    {
+        var go = new GameObject("WMSDKUICanvas");
+        go.AddComponent<Canvas>();
+        var ui = go.AddComponent<WMSDKUIManager>();
+        foreach (var field in typeof(WMSDKUIManager).GetFields().Where(f => f.FieldType == typeof(GameObject)))
+            field.SetValue(ui, new GameObject(field.Name));
+        ui.tabOperation = go.AddComponent<TALTARENTabOperation>();
+        return ui;
+    }
+
+    [Fact]
+    public void SdkScreensBindFormAndLoginCookie()
+    {
+        var ui = SdkScreens();
+        var bind = ui.ContentBind.AddComponent<TALTARENBindView>();
+        bind.inputUser = new GameObject("User").AddComponent<InputField>();
+        bind.inputGuestNewPassword = new GameObject("GuestPassword").AddComponent<InputField>();
+        bind.textGuestNewPassword = new GameObject("GuestPasswordLabel").AddComponent<Text>();
+        TALTARENBindView.Show("bob", false, null, null);
+        Assert.False(bind.inputGuestNewPassword.gameObject.activeSelf);
+        TALTARENBindView.Show("guest1", true, null, null);
+        Assert.True(bind.inputGuestNewPassword.gameObject.activeSelf && bind.textGuestNewPassword.gameObject.activeSelf);
+
+        ui.SaveLoginCookie(false, "bob", "secret1");
+        Assert.DoesNotContain("secret1", PlayerPrefs.GetString("password"));
+        Assert.Equal("secret1", ui.GetLoginCookie(false)["password"]);
     }
 
     [Fact]

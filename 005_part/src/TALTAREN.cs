@@ -90,6 +90,7 @@ public class TALTAREN : MonoBehaviour
             AlertManager.HideLoading(uuid);
             if (!string.IsNullOrEmpty(err)) {
                 AlertManager.Show(err);
+                onLogonCompleted(1002, err, "");
                 return;
             }
             var dic = objRst as Dictionary<string, object>;

@@ -33,12 +33,10 @@ public class TALTARENBindView : MonoBehaviour {
         this._callbackFinish = onFinish;
         this._onCancel = onCancel;
         this.inputUser.text = username;
-        // The new-password field is only for guests, so it is hidden for everyone else.
-        if (!_isGuest)
-        {
-            this.inputGuestNewPassword.gameObject.SetActive(false);
-            this.textGuestNewPassword.gameObject.SetActive(false);
-        }
+        // The new-password field is only for guests, so it is shown for them and hidden for
+        // everyone else.
+        this.inputGuestNewPassword.gameObject.SetActive(_isGuest);
+        this.textGuestNewPassword.gameObject.SetActive(_isGuest);
         WMSDKUIManager.inst.AlertTips(TALTARENTextLanguage.GetLang("BIND_VIEW_TIPS"),false);
     }
 

@@ -66,7 +66,7 @@ public class TALTARENLoginAlertInfo : MonoBehaviour {
             Vector3 posCenter = _inst.goContent.transform.localPosition;
             // Moves the content 100 units up so the 0.3 s tween back to posCenter slides it down
             // into place; for a centre of (0,0,0) it starts at (0,100,0).
-            _inst.goContent.transform.localPosition += new Vector3(posCenter.x,100, posCenter.z);
+            _inst.goContent.transform.localPosition += new Vector3(0, 100, 0);
             _inst.goContent.transform.DOLocalMove(posCenter, 0.3f);
         }
         _inst.Init(info,onClick);
@@ -89,8 +89,8 @@ public class TALTARENLoginAlertInfo : MonoBehaviour {
     {
         yield return new WaitForSeconds(3);
         Vector3 posCenter = _inst.goContent.transform.localPosition;
-        Vector3 posDest = _inst.goContent.transform.localPosition - new Vector3(posCenter.x, 100, posCenter.z);
-        this.transform.DOLocalMove(posDest, 0.3f).OnComplete(() => {
+        Vector3 posDest = posCenter - new Vector3(0, 100, 0);
+        _inst.goContent.transform.DOLocalMove(posDest, 0.3f).OnComplete(() => {
             GameObject.Destroy(this.gameObject);
         });
         // Cleared right away rather than in OnComplete, so a Show during the 0.3 s exit slide

@@ -82,6 +82,10 @@ public class TALTARENLoginView : MonoBehaviour {
         {
             _lastUserDialog = TALTARENLoginLastUserDialog.Create(transform, _lstUsernameRecords);
         }
+        else
+        {
+            return;// 已经打开
+        }
         _lastUserDialog.Init(_lstUsernameRecords, (username) =>
         {
             if (inputUser.text.Trim() != username)

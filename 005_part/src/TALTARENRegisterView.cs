@@ -32,10 +32,7 @@ public class TALTARENRegisterView : MonoBehaviour {
         _isVerifyRegister = isVerifyRegister;
         _isRegisterWithoutLoginBind = isRegisterWithoutLoginBind;
         Debug.Log("isVerifyRegister: " + isVerifyRegister);
-        if (_isRegisterWithoutLoginBind)
-        {
-            goBtnLogin.SetActive(false);
-        }
+        goBtnLogin.SetActive(!_isRegisterWithoutLoginBind);
     }
 
     void Update()

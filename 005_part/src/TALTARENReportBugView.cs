@@ -61,11 +61,12 @@ public class TALTARENReportBugView : MonoBehaviour
         param["appId"] = TALTAREN.appId;
         param["username"] = _username;
         param["questionType"] = qtype;
-        param["questionContent"] = inputContent.text;
+        param["questionContent"] = content;
         WMSDKUIManager.inst.Request("taltaren.logic_reportBug.onSubmit", param, new WMCallBackCommon((errmsg, objRst) =>
         {
             if (!string.IsNullOrEmpty(errmsg))
             {
+                _lastContent = null;
                 WMSDKUIManager.inst.AlertTips(errmsg, true);
             }
             else

@@ -349,13 +349,13 @@ public class WMSDKUIManager : MonoBehaviour {
     public void SaveLoginCookie (bool isGuest, string username, string password) {
         string prefix = isGuest ? "guest_" : "";
         PlayerPrefs.SetString(prefix + "username", username);
-        PlayerPrefs.SetString(prefix + "password", password);
+        PlayerPrefs.SetString(prefix + "password", WMUtilEncrypt.WMEncrypt(password));
         PlayerPrefs.Save();
     }
     public Dictionary<string, string> GetLoginCookie (bool isGuest) {
         string prefix = isGuest ? "guest_" : "";
 		var username = PlayerPrefs.GetString(prefix + "username", "");
-		var password = PlayerPrefs.GetString(prefix + "password", "");
+		var password = WMUtilEncrypt.WMDecrypt(PlayerPrefs.GetString(prefix + "password", ""), false);
 		return new Dictionary<string,string>{
 			{"username", username},  
 			{"password", password}

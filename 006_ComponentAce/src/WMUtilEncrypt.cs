@@ -17,6 +17,14 @@ public class WMUtilEncrypt
     }
 
     /// <summary>
+    /// Text to a stored record, Base64 of the DES bytes of its UTF-8 form, as WMDecrypt reads it.
+    /// </summary>
+    public static string WMEncrypt(string text)
+    {
+        return Convert.ToBase64String(DESEncrypt(Encoding.UTF8.GetBytes(text)));
+    }
+
+    /// <summary>
     /// A stored record, Base64 of the DES bytes of UTF-8 text, back to its text.
     /// </summary>
     public static string WMDecrypt(string record, bool logError)
