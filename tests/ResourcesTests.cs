@@ -57,6 +57,10 @@ public class ResourcesTests : EngineTest
         Assert.Equal(0, WMResources.loadingResourcesCount);
         Assert.True(WMResources.LoadAsync("Texts/hello", typeof(TextAsset)).isDone);
         Assert.Null(WMResources.LoadAsync("0").asset);
+        var missing = WMResources.LoadAsync("Texts/missing");
+        Frames(2);
+        Assert.True(missing.isDone);
+        Assert.Null(missing.asset);
     }
 
     static IEnumerator Wait(WMResourceRequest r, Action<WMResourceRequest> done)
@@ -81,7 +85,8 @@ public class ResourcesTests : EngineTest
         WMResources.LoadBatched<TextAsset>("BuildOut/Textures/missing", true, a => got.Add(a));
         WMResources.FlushBatch();
         Frames(2);
-        Assert.Equal(7, got.Count);
+        Assert.Equal(8, got.Count);   // a missing asset still answers, with null
+        Assert.Null(got[7]);
     }
 
     [Fact]
@@ -103,6 +108,9 @@ public class ResourcesTests : EngineTest
         Assert.IsType<Texture2D>(loaded);
         Assert.Null(WMResources.Load("Sounds/a.wav"));
         Assert.True(Logged("根据文件路径没有找到已加载的ab包"));
+        bool answered = false;
+        WMResources.LoadAsync("Sounds/a.wav", a => answered = a == null);
+        Assert.True(answered);
     }
 
     [Fact]

@@ -231,6 +231,10 @@ namespace WMResourcesInternal
             {
                 Debug.LogError("ResourceRequest and AssetBundleRequest can't be both null! asset path:" + path +
                                "， type:" + (type != null ? type.ToString() : "null"));
+                if (callback != null)
+                {
+                    callback(null);
+                }
                 return;
             }
 
@@ -317,30 +321,26 @@ namespace WMResourcesInternal
 
         private void HandleAsyncRequestDone(AsyncLoadingRequset request, Object asset)
         {
-            bool okay = false;
             if (asset)
             {
                 _cache.AddResource(request.userPath, asset, request.type);
-                okay = true;
             }
 
-            if (okay)
+            // A load that yields no asset still finishes, handing on null.
+            if (request.callback != null)
             {
-                if (request.callback != null)
+                try
                 {
-                    try
-                    {
-                        request.callback(asset);
-                    }
-                    catch (System.Exception ex)
-                    {
-                        Debug.LogError(ex);
-                    }
+                    request.callback(asset);
                 }
-                else if (request.manualSetReq != null)
+                catch (System.Exception ex)
                 {
-                    request.manualSetReq.SetDone(asset);
+                    Debug.LogError(ex);
                 }
+            }
+            else if (request.manualSetReq != null)
+            {
+                request.manualSetReq.SetDone(asset);
             }
         }
     }

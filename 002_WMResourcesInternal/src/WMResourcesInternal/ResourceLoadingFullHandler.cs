@@ -36,7 +36,7 @@ namespace WMResourcesInternal
             string extension = Path.GetExtension(path);
             if (!string.IsNullOrEmpty(extension))
             {
-                path = path.Replace(extension, "");
+                path = path.Substring(0, path.Length - extension.Length);
             }
 
             return path;
