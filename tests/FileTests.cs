@@ -59,6 +59,9 @@ public class FileTests : EngineTest
         Assert.Equal("kept", File.ReadAllText(P("copy/top.txt")));
         Assert.Equal("inner", File.ReadAllText(P("copy/sub/inner.txt")));
         Assert.False(Directory.Exists(P("copy/sub/.svn")));
+        File.WriteAllText(P("copy/sub/inner.txt"), "kept");
+        WMUtilFile.CopyDir(P("tree"), P("copy"), false);
+        Assert.Equal("kept", File.ReadAllText(P("copy/sub/inner.txt")));   // subfolders keep isOverride
         WMUtilFile.CopyDir(P("tree"), P("copy"));
         Assert.Equal("top", File.ReadAllText(P("copy/top.txt")));
 
@@ -101,6 +104,8 @@ public class FileTests : EngineTest
         Assert.Equal(new byte[] { 65 }, WMUtilFile.FilterBOM(new byte[] { 0xef, 0xbb, 0xbf, 65 }));
         Assert.Equal("A", WMUtilFile.FilterBOM("\uFEFFA"));
         Assert.Null(WMUtilFile.FilterBOM((byte[])null));
+        Assert.Equal(new byte[] { 0xef }, WMUtilFile.FilterBOM(new byte[] { 0xef }));
+        Assert.Equal(new byte[] { 0xef, 0xbb, 65 }, WMUtilFile.FilterBOM(new byte[] { 0xef, 0xbb, 65 }));
 
         File.WriteAllText(P("abc"), "abc");
         Assert.Equal("900150983cd24fb0d6963f7d28e17f72", WMUtilFile.GetMD5HashFromFileIO(P("abc")));

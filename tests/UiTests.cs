@@ -222,6 +222,8 @@ public class UiTests : EngineTest
         var b = Animated(WMUIAnimation.AnimationType.FadeIn, dialog.transform);
         b.PlayType = WMUIAnimation.AnimationPlayType.PlayOnShow;
         b.AnimationDuration = 1f;
+        var c = Animated(WMUIAnimation.AnimationType.Floating, dialog.transform);
+        c.PlayType = WMUIAnimation.AnimationPlayType.PlayOnShow;   // endless: counts as finished once started
         var other = Animated(WMUIAnimation.AnimationType.PopOut, dialog.transform);
         other.PlayType = WMUIAnimation.AnimationPlayType.PlayOnHide;
         int shown = 0, hidden = 0, none = 0;

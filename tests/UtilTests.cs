@@ -15,7 +15,8 @@ public class UtilTests : EngineTest
         Assert.False(ini["net"].ContainsKey("host"));   // a repeated header starts the section again
         Assert.Equal("cn", ini["ui"]["lang"]);
         Assert.Equal("a=b", WMUtilIni.ReadWholeIni("[s]\nurl=a=b")["s"]["url"]);
-        Assert.Throws<KeyNotFoundException>(() => WMUtilIni.ReadWholeIni("key=before any section"));
+        Assert.Equal("before any section", WMUtilIni.ReadWholeIni("key=before any section")[""]["key"]);
+        Assert.Equal("v", WMUtilIni.ReadWholeIni("[s] # note\nk=v")["s"]["k"]);
     }
 
     [Fact]
@@ -28,6 +29,7 @@ public class UtilTests : EngineTest
         Assert.Equal("1分1秒", WMUtilTime.CovertToTimeUnit(61));
         Assert.Equal("01:02:05", WMUtilTime.CovertToNumberTime(3725));
         Assert.Equal("02:05", WMUtilTime.CovertToSimpleNumberTime(125));
+        Assert.Equal("01:00:05", WMUtilTime.CovertToSimpleNumberTime(3605));
         Assert.Equal(3723, WMUtilTime.TimeTotimestamp("01:02:03"));
         Assert.Equal(86400, WMUtilTime.TimeUnix(8, "1970-01-02 08:00:00"));
         Assert.Equal("1970-01-01 08:00:00", WMUtilTime.TimeMan(8, 0L));
@@ -35,6 +37,9 @@ public class UtilTests : EngineTest
         Assert.False(WMUtilTime.IsTimeOn(201, 100, 200));
         Assert.Equal(50, WMUtilTime.GetRemainTime(150, 100, 100));
         Assert.True(WMUtilTime.TimeManVerify(WMUtilTime.TimeMan()));
+        int zone = (WMUtilTime.GetTimeZone() + 1 + 24) % 24;   // another zone than the machine's
+        var inZone = DateTime.ParseExact(WMUtilTime.TimeMan(zone), "yyyy-MM-dd HH:mm:ss", null);
+        Assert.InRange((inZone - DateTime.UtcNow.AddHours(zone)).TotalSeconds, -5, 5);
         Assert.False(WMUtilTime.TimeManVerify("2019-1-01 00:00:00"));
         Assert.Equal((int)((WMUtilTime.TimeUnix() / 3600 + WMUtilTime.GetTimeZone()) / 24), WMUtilTime.GetDayIndex());
     }
@@ -46,7 +51,7 @@ public class UtilTests : EngineTest
         WMUtils.RemoveListNullItems(list);
         Assert.Equal(new[] { "a", "b", "c" }, list);
         Assert.Equal("abc", WMUtils.Trunc("abcdef", 3));
-        Assert.Equal("a*b*c", WMUtils.ReplaceJsonSpecialChars("a/b'c"));
+        Assert.Equal("a_b_c", WMUtils.ReplaceJsonSpecialChars("a/b'c"));
         Assert.Throws<ArgumentException>(() => WMUtils.ReplaceChars("x", new[] { 'a' }, new char[0]));
         Assert.Equal("2;-2;0", WMUtils.Vector3ToString(new Vector3(1.6f, -2.4f, 0.2f)));
         Assert.Equal(new Vector3(1, 2, 3), WMUtils.StringToVector3("1;2;3"));

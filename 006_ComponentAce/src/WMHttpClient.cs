@@ -128,5 +128,6 @@ public class WMHttpClient : MonoBehaviour
                 yield return 0;
             }
         }
+        www.Dispose();
     }
 }

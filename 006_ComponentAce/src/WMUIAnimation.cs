@@ -109,6 +109,10 @@ public class WMUIAnimation : MonoBehaviour
     /// </summary>
     public void PlayAnimation()
     {
+        if (_currentTween != null)
+        {
+            _currentTween.Kill();
+        }
         _currentTween = null;
         switch (ChoseAnimationType)
         {
@@ -180,6 +184,12 @@ public class WMUIAnimation : MonoBehaviour
         if (_currentTween != null)
         {
             _currentTween.SetUpdate(IgnoreTimeScale);
+        }
+
+        // Custom and endlessly looping animations never complete, so they finish once started.
+        if ((_currentTween == null || _currentTween.Loops() < 0) && _fnishCallBack != null)
+        {
+            _fnishCallBack();
         }
     }
 
@@ -327,7 +337,7 @@ public class WMUIAnimation : MonoBehaviour
     {
         var Tweener =  transform.DOScale(Vector3.zero, AnimationDuration).OnComplete(_fnishCallBack);
         
-        return SetEaseOrCurve(Tweener);
+        return SetNormalSequnce(Tweener);
     }
 
     //淡出动画
@@ -337,7 +347,7 @@ public class WMUIAnimation : MonoBehaviour
         cg.alpha = 1;
         var Tweener = cg.DOFade(0, AnimationDuration).OnComplete(_fnishCallBack).OnComplete(_fnishCallBack);
         
-        return SetEaseOrCurve(Tweener);
+        return SetNormalSequnce(Tweener);
     }
 
     //向左移出去动画
@@ -380,7 +390,7 @@ public class WMUIAnimation : MonoBehaviour
     {
         var Tweener = transform.DOMove(transform.position + needMove, AnimationDuration, false).OnComplete(_fnishCallBack);
         
-        return SetEaseOrCurve(Tweener);
+        return SetNormalSequnce(Tweener);
     }
 
     //悬浮动画
@@ -497,7 +507,7 @@ public class WMUIAnimation : MonoBehaviour
         }
         else
         {
-            sq = transform.DOLocalJump(transform.localPosition, 20, 1, AnimationDuration, false);
+            sq = transform.DOLocalJump(transform.localPosition, 20, 1, AnimationDuration, false).OnComplete(_fnishCallBack);
         }
 
         return SetEaseOrCurve(sq);
@@ -534,7 +544,7 @@ public class WMUIAnimation : MonoBehaviour
         }
         else
         {
-            Tweener = transform.DORotate(transform.localEulerAngles + TargetValue, AnimationDuration).OnComplete(_fnishCallBack);
+            Tweener = transform.DORotate(transform.eulerAngles + TargetValue, AnimationDuration).OnComplete(_fnishCallBack);
         }
 
         Tween tween = SetEaseOrCurve(Tweener);

@@ -241,9 +241,8 @@ public class WMUtilFile
             var path2 = path.Replace("\\", "/");
             var dirName = path2.Substring(path2.LastIndexOf("/") + 1);
             var destDir = Path.Combine(dstPath, dirName);
-            // Subfolders are always copied with overwrite on, whatever isOverride was for this
-            // level.
-            CopyDir(path2, destDir, true);
+            // Subfolders are copied with the same isOverride as this level.
+            CopyDir(path2, destDir, isOverride);
         }
     }
 
@@ -338,11 +337,11 @@ public class WMUtilFile
     /// </summary>
     public static byte[] FilterBOM(byte[] bytes)
     {
-        // null and empty input pass through unchanged. Otherwise the first three bytes are dropped
-        // when the first two are EF BB, the start of the UTF-8 byte order mark.
+        // null and input shorter than three bytes pass through unchanged. Otherwise the first
+        // three bytes are dropped when they are EF BB BF, the UTF-8 byte order mark.
         if (bytes is null) { return null; }
-        if (bytes.Length == 0) { return bytes; }
-        if (bytes[0] == 0xef && bytes[1] == 0xbb)
+        if (bytes.Length < 3) { return bytes; }
+        if (bytes[0] == 0xef && bytes[1] == 0xbb && bytes[2] == 0xbf)
         {
             //有UTF8BOM文件头
             var newbytes = new byte[bytes.Length - 3];

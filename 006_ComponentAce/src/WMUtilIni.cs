@@ -24,7 +24,7 @@ public class WMUtilIni
             var j = line.IndexOf('#');
             if (j != -1)
             {
-                line = line.Substring(0, j);
+                line = line.Substring(0, j).Trim();
             }
 
             //解析有效内容
@@ -34,8 +34,7 @@ public class WMUtilIni
                 {
                     section = line.Substring(1, line.Length - 2);
                     // A repeated section header replaces the earlier section's entries rather than
-                    // merging with them. Key lines before the first header throw, since the
-                    // starting section name has no dictionary.
+                    // merging with them.
                     dic[section] = new Dictionary<string, string>();
                 }
                 else
@@ -45,6 +44,11 @@ public class WMUtilIni
                     {
                         var key = line.Substring(0, index);
                         var value = line.Substring(index + 1);
+                        // Key lines before the first header go to the section named "".
+                        if (!dic.ContainsKey(section))
+                        {
+                            dic[section] = new Dictionary<string, string>();
+                        }
                         dic[section][key.Trim()] = value.Trim();
                     }
                 }

@@ -185,10 +185,10 @@ public class WMUtilTime
     }
     public static string TimeMan(int zoneOffset, string format = null)
     {
-        long utcTicks = TimeUnix(zoneOffset) * 10000000;
+        long utcTicks = TimeUnix() * 10000000;
         long zoneZeroTicks = new System.DateTime(1970, 1, 1, zoneOffset, 0, 0).Ticks;
-        // Adds TimeUnix(zoneOffset) seconds onto 1970-01-01 at hour zoneOffset; with the local
-        // offset TimeUnix adds no shift, so the result is the local wall time.
+        // Adds the Unix seconds onto 1970-01-01 at hour zoneOffset, giving the wall time in
+        // that zone.
         DateTime zoneLast = new System.DateTime(zoneZeroTicks + utcTicks);
         if (format == null)
         {
@@ -385,8 +385,8 @@ public class WMUtilTime
         string sHour = hour.ToString();
         string sMinutes = minute.ToString();
         string sSecond = seconds1.ToString();
-        // Hours and minutes are each included only when nonzero, while seconds always are; e.g.,
-        // 125 gives "02:05" and 5 gives "05".
+        // Hours are included only when nonzero, minutes when they or the hours are, and seconds
+        // always; e.g., 125 gives "02:05", 3605 gives "01:00:05" and 5 gives "05".
         if (hour > 0)
         {
             if (hour < 10)
@@ -394,7 +394,7 @@ public class WMUtilTime
             reslut = sHour + ":";
         }
 
-        if (minute > 0)
+        if (minute > 0 || hour > 0)
         {
             if (minute < 10)
             {

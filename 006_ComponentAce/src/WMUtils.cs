@@ -60,8 +60,10 @@ public class WMUtils
             int res = int.MaxValue;
             try
             {
-                AndroidJavaClass clz = new AndroidJavaClass("android.os.Build$VERSION");
-                res = clz.GetStatic<int>("SDK_INT");
+                using (AndroidJavaClass clz = new AndroidJavaClass("android.os.Build$VERSION"))
+                {
+                    res = clz.GetStatic<int>("SDK_INT");
+                }
             }
             catch (Exception e)
             {
@@ -142,7 +144,7 @@ public class WMUtils
     /// Each of these characters is replaced by the character at the same index in _jsonReplaces.
     /// </summary>
     private static char[] _jsonSpecialChars = new char[] { '\'', '\\', '/' };
-    private static char[] _jsonReplaces = new char[] { '*', '*', '*' };
+    private static char[] _jsonReplaces = new char[] { '_', '_', '_' };
     /// <summary>
     /// Every ReplaceChars call shares this builder, so calls must not overlap across threads;
     /// ToString copies the result out before the next call clears it.
@@ -156,7 +158,7 @@ public class WMUtils
     public static string ReplaceChars(string str, char[] oldValues, char[] newValues)
     {
         // The two arrays pair up by index, and the first matching entry in oldValues wins. null or
-        // empty input returns an empty string. With the JSON replacements, a/b'c becomes a*b*c.
+        // empty input returns an empty string. With the JSON replacements, a/b'c becomes a_b_c.
         if (newValues.Length != oldValues.Length)
         {
             throw new ArgumentException("length of oldValues and newVaules are not same");
@@ -301,7 +303,7 @@ public class WMUtils
             if (_deviceInfo == null)
             {
                 // deviceId and operatingSystem have single quotes, backslashes and slashes
-                // replaced by * and are cut to 127 characters. The value from WMUtilDeviceId.Get()
+                // replaced by _ and are cut to 127 characters. The value from WMUtilDeviceId.Get()
                 // is stored as deviceModel without that treatment. The object is built on first
                 // access and reused afterwards.
                 _deviceInfo = new DeviceInfo(Trunc(ReplaceJsonSpecialChars(SystemInfo.deviceUniqueIdentifier), 127), WMUtilDeviceId.Get(), Trunc(ReplaceJsonSpecialChars(SystemInfo.operatingSystem), 127));
@@ -370,6 +372,7 @@ public class WMUtils
         // Fetches the running activity from Unity's UnityPlayer Java class, which only exists in
         // an Android player.
         AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
+        jc.Dispose();
         return jo;
     }
 
@@ -388,6 +391,7 @@ public class WMUtils
             // Invokes an instance method on that activity, passing args through as the Java call's
             // arguments.
             jo.Call(methodName, args);
+            jo.Dispose();
         }
     }
 

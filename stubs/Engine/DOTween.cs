@@ -175,6 +175,8 @@ namespace DG.Tweening
         }
 
         public static bool IsComplete(this Tween t) { return t.complete; }
+        /// <summary>The loops set on the tween, -1 for endless.</summary>
+        public static int Loops(this Tween t) { return t.loops; }
     }
 
     public static class ShortcutExtensions
