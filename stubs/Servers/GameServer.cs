@@ -2,7 +2,7 @@
 // HTTP it answers the version request with its own connector lines and the HTTP ping, and any other
 // command through a handler its caller registered, echoing the data where there is none (and a
 // post that is no RPC, whole); other paths are not found. Its TCP
-// connector speaks the protocol of TcpDefine.cs and WMTcpClient.cs: heartbeats, RPC answers, shard
+// connector speaks the protocol of TcpDefine.cs and EDTcpClient.cs: heartbeats, RPC answers, shard
 // reassembly, broadcasts and server requests, and it can drop its connections.
 using System;
 using System.Collections.Concurrent;
