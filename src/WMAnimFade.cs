@@ -48,7 +48,6 @@ public class WMAnimFade
     {
         checkComponent(go);
         CanvasGroup canvasGroup = go.GetComponent<CanvasGroup>();
-        canvasGroup = go.GetComponent<CanvasGroup>();
 
         //删除之前的动画
         WMAnimFadeAttach att = go.GetComponent<WMAnimFadeAttach>();

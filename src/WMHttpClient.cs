@@ -92,22 +92,22 @@ public class WMHttpClient : MonoBehaviour
                 isDone = true;
                 if (string.IsNullOrEmpty(www.error))
                 {
-                    string str = www.text;
-                    var downBytes = System.Text.Encoding.UTF8.GetBytes(str);
-                    string str1 = "";
+                    string text = www.text;
+                    var downBytes = System.Text.Encoding.UTF8.GetBytes(text);
+                    string result = "";
 
                     if (withBom)
                     {
-                        str1 = System.Text.Encoding.UTF8.GetString(downBytes, 3, downBytes.Length - 3);
+                        result = System.Text.Encoding.UTF8.GetString(downBytes, 3, downBytes.Length - 3);
                     }
                     else
                     {
-                        str1 = str;
+                        result = text;
                     }
 
-                    Debug.Log("收到http消息:" + str1);
+                    Debug.Log("收到http消息:" + result);
                     if (onFinishedDownload != null)
-                        onFinishedDownload(str1, www.bytesDownloaded);
+                        onFinishedDownload(result, www.bytesDownloaded);
                 }
                 else
                 {

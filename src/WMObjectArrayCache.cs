@@ -39,10 +39,10 @@ public class WMObjectArrayCache<T> where T : class
         }
         if (_capacity > length && length >= 0)
         {
-            ArrayPool list = _cache[length];
-            if (list != null && list.count > 0)
+            ArrayPool pool = _cache[length];
+            if (pool != null && pool.count > 0)
             {
-                return list.Take();
+                return pool.Take();
             }
         }
         T[] ret = new T[length];

@@ -72,7 +72,7 @@ public class WMUIAnimation : MonoBehaviour
 
     private GameObject _currentEff;
     private Tween _currentTween;
-    private TweenCallback _fnishCallBack;
+    private TweenCallback _finishCallBack;
 
     private static Transform defaultPanel;  //当前ui场景的canvas节点
     public static Vector3 defaultCanvasSize;  //当前ui场景窗口的尺寸
@@ -187,9 +187,9 @@ public class WMUIAnimation : MonoBehaviour
         }
 
         // Custom and endlessly looping animations never complete, so they finish once started.
-        if ((_currentTween == null || _currentTween.Loops() < 0) && _fnishCallBack != null)
+        if ((_currentTween == null || _currentTween.Loops() < 0) && _finishCallBack != null)
         {
-            _fnishCallBack();
+            _finishCallBack();
         }
     }
 
@@ -201,9 +201,9 @@ public class WMUIAnimation : MonoBehaviour
             myLocalScale = transform.localScale;
         }
         transform.localScale = Vector3.zero;
-        var Tweener = transform.DOScale(myLocalScale, AnimationDuration).OnComplete(_fnishCallBack);
+        var tweener = transform.DOScale(myLocalScale, AnimationDuration).OnComplete(_finishCallBack);
 
-        Tween tween = SetEaseOrCurve(Tweener);
+        Tween tween = SetEaseOrCurve(tweener);
         Sequence sq = DOTween.Sequence();
         sq = SetSequenceDelay(sq, tween);
         return sq;
@@ -214,9 +214,9 @@ public class WMUIAnimation : MonoBehaviour
     {
         CanvasGroup cg = WMUtils.RequireComponent<CanvasGroup>(gameObject);
         cg.alpha = 0;
-        var Tweener = cg.DOFade(1, AnimationDuration).OnComplete(_fnishCallBack);
+        var tweener = cg.DOFade(1, AnimationDuration).OnComplete(_finishCallBack);
         
-        Tween tween = SetEaseOrCurve(Tweener);
+        Tween tween = SetEaseOrCurve(tweener);
         Sequence sq = DOTween.Sequence();
         sq = SetSequenceDelay(sq, tween);
         return sq;
@@ -312,9 +312,9 @@ public class WMUIAnimation : MonoBehaviour
     {
         transform.position -= needMove;
 
-        var Tweener = transform.DOMove(transform.position + needMove, AnimationDuration, false).OnComplete(_fnishCallBack);
+        var tweener = transform.DOMove(transform.position + needMove, AnimationDuration, false).OnComplete(_finishCallBack);
         
-        Tween tween = SetEaseOrCurve(Tweener);
+        Tween tween = SetEaseOrCurve(tweener);
         Sequence sq = DOTween.Sequence();
         sq = SetSequenceDelay(sq, tween);
         return sq;
@@ -324,9 +324,9 @@ public class WMUIAnimation : MonoBehaviour
     {
         transform.localPosition -= needMove;
 
-        var Tweener = transform.DOLocalMove(transform.localPosition + needMove, AnimationDuration, false).OnComplete(_fnishCallBack);
+        var tweener = transform.DOLocalMove(transform.localPosition + needMove, AnimationDuration, false).OnComplete(_finishCallBack);
         
-        Tween tween = SetEaseOrCurve(Tweener);
+        Tween tween = SetEaseOrCurve(tweener);
         Sequence sq = DOTween.Sequence();
         sq = SetSequenceDelay(sq, tween);
         return sq;
@@ -335,9 +335,9 @@ public class WMUIAnimation : MonoBehaviour
     //Pop出动画
     private Tween PopOutAnimation()
     {
-        var Tweener =  transform.DOScale(Vector3.zero, AnimationDuration).OnComplete(_fnishCallBack);
+        var tweener = transform.DOScale(Vector3.zero, AnimationDuration).OnComplete(_finishCallBack);
         
-        return SetNormalSequnce(Tweener);
+        return SetNormalSequence(tweener);
     }
 
     //淡出动画
@@ -345,9 +345,9 @@ public class WMUIAnimation : MonoBehaviour
     {
         CanvasGroup cg = WMUtils.RequireComponent<CanvasGroup>(gameObject);
         cg.alpha = 1;
-        var Tweener = cg.DOFade(0, AnimationDuration).OnComplete(_fnishCallBack).OnComplete(_fnishCallBack);
+        var tweener = cg.DOFade(0, AnimationDuration).OnComplete(_finishCallBack);
         
-        return SetNormalSequnce(Tweener);
+        return SetNormalSequence(tweener);
     }
 
     //向左移出去动画
@@ -388,9 +388,9 @@ public class WMUIAnimation : MonoBehaviour
     }
     Tween MoveOut(Vector3 needMove)
     {
-        var Tweener = transform.DOMove(transform.position + needMove, AnimationDuration, false).OnComplete(_fnishCallBack);
+        var tweener = transform.DOMove(transform.position + needMove, AnimationDuration, false).OnComplete(_finishCallBack);
         
-        return SetNormalSequnce(Tweener);
+        return SetNormalSequence(tweener);
     }
 
     //悬浮动画
@@ -507,7 +507,7 @@ public class WMUIAnimation : MonoBehaviour
         }
         else
         {
-            sq = transform.DOLocalJump(transform.localPosition, 20, 1, AnimationDuration, false).OnComplete(_fnishCallBack);
+            sq = transform.DOLocalJump(transform.localPosition, 20, 1, AnimationDuration, false).OnComplete(_finishCallBack);
         }
 
         return SetEaseOrCurve(sq);
@@ -515,20 +515,20 @@ public class WMUIAnimation : MonoBehaviour
 
     Tween MoveAnimation()
     {
-        Tweener Tweener = null;
+        Tweener tweener = null;
 
         if (IsSnapping)
         {
             Vector3 worldV3 = transform.parent.TransformPoint(TargetValue);
-            Tweener = transform.DOMove(worldV3, AnimationDuration, false).OnComplete(_fnishCallBack);
+            tweener = transform.DOMove(worldV3, AnimationDuration, false).OnComplete(_finishCallBack);
         }
         else
         {
             Vector3 needMove = transform.TransformVector(TargetValue);
-            Tweener = transform.DOMove(transform.position + needMove, AnimationDuration, false).OnComplete(_fnishCallBack);
+            tweener = transform.DOMove(transform.position + needMove, AnimationDuration, false).OnComplete(_finishCallBack);
         }
 
-        Tween tween = SetEaseOrCurve(Tweener);
+        Tween tween = SetEaseOrCurve(tweener);
         Sequence sq = DOTween.Sequence();
         sq = SetSequenceDelay(sq, tween);
         return sq;
@@ -536,18 +536,18 @@ public class WMUIAnimation : MonoBehaviour
 
     Tween RotateAnimation()
     {
-        Tweener Tweener = null;
+        Tweener tweener = null;
 
         if (IsSnapping)
         {
-            Tweener = transform.DORotate(TargetValue, AnimationDuration).OnComplete(_fnishCallBack);
+            tweener = transform.DORotate(TargetValue, AnimationDuration).OnComplete(_finishCallBack);
         }
         else
         {
-            Tweener = transform.DORotate(transform.eulerAngles + TargetValue, AnimationDuration).OnComplete(_fnishCallBack);
+            tweener = transform.DORotate(transform.eulerAngles + TargetValue, AnimationDuration).OnComplete(_finishCallBack);
         }
 
-        Tween tween = SetEaseOrCurve(Tweener);
+        Tween tween = SetEaseOrCurve(tweener);
         Sequence sq = DOTween.Sequence();
         sq = SetSequenceDelay(sq, tween);
         return sq;
@@ -587,9 +587,9 @@ public class WMUIAnimation : MonoBehaviour
     }
 
     //用于添加动画完成后的回调函数，一般是用于添加显示和影藏动画完成之后的逻辑
-    public void SetAnimationFinishCallBack(TweenCallback fnishCallBack)
+    public void SetAnimationFinishCallBack(TweenCallback finishCallBack)
     {
-        _fnishCallBack = fnishCallBack;
+        _finishCallBack = finishCallBack;
     }
 
     Tween SetEaseOrCurve(Tween tweener)
@@ -617,7 +617,7 @@ public class WMUIAnimation : MonoBehaviour
         return sq;
     }
 
-    Tween SetNormalSequnce(Tween tween)
+    Tween SetNormalSequence(Tween tween)
     {
         SetEaseOrCurve(tween);
         Sequence sq = DOTween.Sequence();
@@ -661,14 +661,14 @@ public class WMUIAnimation : MonoBehaviour
 
 public class WMUIAnimationUtil
 {
-    private static WMUIAnimationUtil _instamce;
+    private static WMUIAnimationUtil _instance;
     public static WMUIAnimationUtil GetInstance()
     {
-        if (_instamce == null)
+        if (_instance == null)
         {
-            _instamce = new WMUIAnimationUtil();
+            _instance = new WMUIAnimationUtil();
         }
-        return _instamce;
+        return _instance;
     }
 
     //播放场景显示动画

@@ -238,11 +238,11 @@ public class WMUtilFile
         foreach (var path in Directory.GetDirectories(srcPath))
         {
             // Separators are normalized so the last path segment is found with either slash style.
-            var path2 = path.Replace("\\", "/");
-            var dirName = path2.Substring(path2.LastIndexOf("/") + 1);
+            var srcSubDir = path.Replace("\\", "/");
+            var dirName = srcSubDir.Substring(srcSubDir.LastIndexOf("/") + 1);
             var destDir = Path.Combine(dstPath, dirName);
             // Subfolders are copied with the same isOverride as this level.
-            CopyDir(path2, destDir, isOverride);
+            CopyDir(srcSubDir, destDir, isOverride);
         }
     }
 
@@ -289,10 +289,10 @@ public class WMUtilFile
 
         foreach (var path in Directory.GetDirectories(srcPath))
         {
-            var path2 = path.Replace("\\", "/");
-            var dirName = path2.Substring(path2.LastIndexOf("/") + 1);
+            var srcSubDir = path.Replace("\\", "/");
+            var dirName = srcSubDir.Substring(srcSubDir.LastIndexOf("/") + 1);
             var destDir = Path.Combine(dstPath, dirName);
-            MoveDir(path2, destDir, moveType);
+            MoveDir(srcSubDir, destDir, moveType);
         }
 
         // Runs after all files and subfolders have been moved, so normally only empty folders and
@@ -379,19 +379,19 @@ public class WMUtilFile
         if (!Directory.Exists(dirPath)) { Debug.LogError("没有找到此目录：" + dirPath); return false; }
         foreach (var path in Directory.GetFiles(dirPath))
         {
-            string path2 = null;
+            string filePath = null;
             if (isAsset)
             {
                 // In asset mode, .meta files and names starting with a dot are skipped, and paths
                 // are cut to start at the Assets folder.
                 if (path.EndsWith(".meta") || Path.GetFileName(path).StartsWith(".")) { continue; }
-                path2 = WMUtilPath.FilePathToAssetPath(path);
+                filePath = WMUtilPath.FilePathToAssetPath(path);
             }
             else
             {
-                path2 = path;
+                filePath = path;
             }
-            var ret = callbackProcess(path2);
+            var ret = callbackProcess(filePath);
             if (!ret) { return false; }
         }
         foreach (var path in Directory.GetDirectories(dirPath))

@@ -27,9 +27,9 @@ public class WMUtilTime
     /// <returns></returns>
     public static string ConvertToCountTime(int seconds, bool mustHour = false, bool mustMinutes = false)
     {
-        int hour = (int)seconds / 3600;                 // 时
-        int minute = (int)(seconds % 3600) / 60;        // 分
-        int seconds1 = (int)seconds % 60;               // 秒
+        int hour = seconds / 3600;                      // 时
+        int minute = (seconds % 3600) / 60;             // 分
+        int second = seconds % 60;                      // 秒
 
         string sHour = "";
         string sMinutes = "";
@@ -55,7 +55,7 @@ public class WMUtilTime
         {
             sMinutes = "00:";
         }
-        sSecond = seconds1.ToString("00");
+        sSecond = second.ToString("00");
         return sHour  + sMinutes  + sSecond ;
     }
     #region Time时间
@@ -111,7 +111,7 @@ public class WMUtilTime
     {
         DateTime dt = System.DateTime.Now;
         // DateTime ticks are 100 ns, so dividing by 10,000 gives milliseconds.
-        return dt.Ticks / 10000;// 取得毫秒数时间  
+        return dt.Ticks / TimeSpan.TicksPerMillisecond;// 取得毫秒数时间  
     }
     /// <summary>
     /// 获取当前本地时间的微秒数
@@ -126,10 +126,10 @@ public class WMUtilTime
 
     public static int GetTimeZone()
     {
-        DateTime thisDate1 = System.DateTime.Now;
+        DateTime now = System.DateTime.Now;
         // TimeSpan.Hours is only the hour component, so an offset of +05:30 yields 5 and the
         // minutes are dropped.
-        return System.TimeZone.CurrentTimeZone.GetUtcOffset(thisDate1).Hours;
+        return System.TimeZone.CurrentTimeZone.GetUtcOffset(now).Hours;
     }
 
     /// <summary>
@@ -143,9 +143,9 @@ public class WMUtilTime
         {
             zoneOffset = GetTimeZone();
         }
-        DateTime utcNow = System.DateTime.Now;
-        long curTicks = utcNow.Ticks;
-        int curZoneTimeOffset = TimeZone.CurrentTimeZone.GetUtcOffset(utcNow).Hours;  // 当前时区的和0区时差 正负8
+        DateTime now = System.DateTime.Now;
+        long curTicks = now.Ticks;
+        int curZoneTimeOffset = TimeZone.CurrentTimeZone.GetUtcOffset(now).Hours;  // 当前时区的和0区时差 正负8
         // ToLocalTime treats the unspecified-kind epoch as UTC and shifts it to local wall time,
         // so it matches DateTime.Now, which is also local.
         DateTime localZeroTime = System.TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1, 0, 0, 0, 0));
@@ -153,7 +153,7 @@ public class WMUtilTime
         // Subtracting two local wall-clock values gives seconds since the epoch, and the last term
         // adds (zoneOffset − current offset) hours, which is zero by default; e.g., local +8 with
         // zoneOffset 9 adds 3600.
-        return  (curTicks- localZeroTicks) / 10000000 + (zoneOffset - curZoneTimeOffset) * 3600;
+        return  (curTicks- localZeroTicks) / TimeSpan.TicksPerSecond + (zoneOffset - curZoneTimeOffset) * 3600;
     }
 
     public static long TimeUnix(int zoneOffset, string timeMan)
@@ -170,7 +170,7 @@ public class WMUtilTime
         // Reads the string as wall time in zoneOffset by subtracting the epoch taken at that hour;
         // e.g., "1970-01-02 08:00:00" with offset 8 gives 86400. zoneOffset is used as a DateTime
         // hour, so it must lie in 0 to 23 or the constructor throws.
-        return (targetTimeTicks - zoneZeroTimeTicks)/ 10000000;
+        return (targetTimeTicks - zoneZeroTimeTicks)/ TimeSpan.TicksPerSecond;
     }
 
     /// <summary>
@@ -185,7 +185,7 @@ public class WMUtilTime
     }
     public static string TimeMan(int zoneOffset, string format = null)
     {
-        long utcTicks = TimeUnix() * 10000000;
+        long utcTicks = TimeUnix() * TimeSpan.TicksPerSecond;
         long zoneZeroTicks = new System.DateTime(1970, 1, 1, zoneOffset, 0, 0).Ticks;
         // Adds the Unix seconds onto 1970-01-01 at hour zoneOffset, giving the wall time in
         // that zone.
@@ -201,7 +201,7 @@ public class WMUtilTime
     }
     public static string TimeMan(int zoneOffset, long timeUnix, string format = "yyyy-MM-dd HH:mm:ss")
     {
-        long utcTicks = timeUnix * 10000000;
+        long utcTicks = timeUnix * TimeSpan.TicksPerSecond;
         long zoneZeroTicks = new System.DateTime(1970, 1, 1, zoneOffset, 0, 0).Ticks;
         DateTime zoneLast = new System.DateTime(zoneZeroTicks + utcTicks);
         // The base already carries the zone hour, so offset 8 with timestamp 0 prints "1970-01-01
@@ -277,14 +277,14 @@ public class WMUtilTime
     #region 秒转时间
     public static string ConvertToTime(int seconds)
     {
-        int hour = (int)seconds / 3600;                 // 时
-        int minute = (int)(seconds % 3600) / 60;        // 分
-        int seconds1 = (int)seconds % 60;               // 秒
+        int hour = seconds / 3600;                      // 时
+        int minute = (seconds % 3600) / 60;             // 分
+        int second = seconds % 60;                      // 秒
 
         // Hours are not folded into days, so 90000 gives "25:00:00".
         string sHour = hour.ToString("00");
         string sMinutes = minute.ToString("00");
-        string sSecond = seconds1.ToString("00");
+        string sSecond = second.ToString("00");
 
         // 时:分:秒
         return sHour + ":" + sMinutes + ":" + sSecond;
@@ -295,10 +295,10 @@ public class WMUtilTime
         string[] timeUnit = new string[] { "天", "时", "分", "秒" };
         // Each field is taken from the total with its own modulus; e.g., 90061 gives day 1, hour
         // 1, minute 1 and second 1.
-        int day = (int)seconds / (3600 * 24);
-        int hour = (int)seconds / 3600 % 24;
-        int minute = (int)(seconds % 3600) / 60;
-        int second = (int)seconds % 60;
+        int day = seconds / (3600 * 24);
+        int hour = seconds / 3600 % 24;
+        int minute = (seconds % 3600) / 60;
+        int second = seconds % 60;
 
         string sDay = "";
         string sHour = "";
@@ -336,19 +336,19 @@ public class WMUtilTime
     public static string CovertToNumberTime(int seconds)
     {
 
-        int hour = (int)seconds / 3600;                 // 时
-        int minute = (int)(seconds % 3600) / 60;        // 分
-        int seconds1 = (int)seconds % 60;               // 秒
+        int hour = seconds / 3600;                      // 时
+        int minute = (seconds % 3600) / 60;             // 分
+        int second = seconds % 60;                      // 秒
 
         string sHour = hour.ToString();
         string sMinutes = minute.ToString();
-        string sSecond = seconds1.ToString();
+        string sSecond = second.ToString();
         // Pads each field by hand to two digits; e.g., 3725 gives "01:02:05".
         if (hour < 10)
             sHour = "0" + sHour;
         if (minute < 10)
             sMinutes = "0" + sMinutes;
-        if (seconds1 < 10)
+        if (second < 10)
             sSecond = "0" + sSecond;
 
         // 时:分:秒
@@ -377,21 +377,21 @@ public class WMUtilTime
     /// <returns></returns>
     public static string CovertToSimpleNumberTime(int seconds)
     {
-        string reslut = "";
-        int hour = (int)seconds / 3600;                 // 时
-        int minute = (int)(seconds % 3600) / 60;        // 分
-        int seconds1 = (int)seconds % 60;               // 秒
+        string result = "";
+        int hour = seconds / 3600;                      // 时
+        int minute = (seconds % 3600) / 60;             // 分
+        int second = seconds % 60;                      // 秒
 
         string sHour = hour.ToString();
         string sMinutes = minute.ToString();
-        string sSecond = seconds1.ToString();
+        string sSecond = second.ToString();
         // Hours are included only when nonzero, minutes when they or the hours are, and seconds
         // always; e.g., 125 gives "02:05", 3605 gives "01:00:05" and 5 gives "05".
         if (hour > 0)
         {
             if (hour < 10)
                 sHour = "0" + sHour;
-            reslut = sHour + ":";
+            result = sHour + ":";
         }
 
         if (minute > 0 || hour > 0)
@@ -401,13 +401,13 @@ public class WMUtilTime
                 sMinutes = "0" + sMinutes;
             }
 
-            reslut = reslut + sMinutes + ":";
+            result = result + sMinutes + ":";
         }
 
-        if (seconds1 < 10)
+        if (second < 10)
             sSecond = "0" + sSecond;
-        reslut += sSecond;
-        return reslut;
+        result += sSecond;
+        return result;
     }
 
     #endregion

@@ -84,30 +84,30 @@ public class WMUtils
         // first null moves down into the next free slot, then the tail is cut. For [a, null, b,
         // null, c], b moves to index 1 and c to index 2, and the last two slots are removed,
         // leaving [a, b, c].
-        int liNullValueFirst = -1;
-        int nNullCount = 0;
+        int freeIndex = -1;
+        int nullCount = 0;
         for (int i = 0; i < list.Count; i++)
         {
             T item = list[i];
             // For value types T this comparison is never true, so the list is left unchanged.
             if (item == null)
             {
-                nNullCount++;
-                if (liNullValueFirst == -1)
+                nullCount++;
+                if (freeIndex == -1)
                 {
-                    liNullValueFirst = i;
+                    freeIndex = i;
                 }
                 continue;
             }
-            if (liNullValueFirst != -1)
+            if (freeIndex != -1)
             {
-                list[liNullValueFirst] = item;
-                liNullValueFirst++;
+                list[freeIndex] = item;
+                freeIndex++;
             }
         }
-        if (nNullCount > 0)
+        if (nullCount > 0)
         {
-            list.RemoveRange(list.Count - nNullCount, nNullCount);
+            list.RemoveRange(list.Count - nullCount, nullCount);
         }
     }
 
@@ -413,13 +413,13 @@ public class WMUtils
     /// 获取时间戳 
     /// </summary> 
     /// <returns></returns> 
-    public static long GetTimeStamp(bool bflag = true)
+    public static long GetTimeStamp(bool inSeconds = true)
     {
-        // Measures from the Unix epoch in UTC. bflag true gives whole seconds and false gives
+        // Measures from the Unix epoch in UTC. inSeconds true gives whole seconds and false gives
         // milliseconds, with Convert.ToInt64 rounding the fraction to the nearest value.
         TimeSpan ts = DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0);
         long ret;
-        if (bflag)
+        if (inSeconds)
             ret = Convert.ToInt64(ts.TotalSeconds);
         else
             ret = Convert.ToInt64(ts.TotalMilliseconds);
