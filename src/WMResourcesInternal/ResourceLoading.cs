@@ -15,7 +15,7 @@ namespace WMResourcesInternal
             get { return _asyncRequests.Count; }
         }
 
-        private class AsyncLoadingRequset
+        private class AsyncLoadingRequest
         {
             public string path;
             public string userPath;
@@ -33,7 +33,7 @@ namespace WMResourcesInternal
         private ResourceLoadingFullHandler _builtinHandler;
         private ResourceLoadingHandler _customHandler;
 
-        private List<AsyncLoadingRequset> _asyncRequests = new List<AsyncLoadingRequset>();
+        private List<AsyncLoadingRequest> _asyncRequests = new List<AsyncLoadingRequest>();
 
         public Object GetResourceFromCache(string path, System.Type type)
         {
@@ -196,7 +196,7 @@ namespace WMResourcesInternal
                 return ResourceRequestNull.shared;
             }
 
-            AsyncLoadingRequset req = new AsyncLoadingRequset();
+            AsyncLoadingRequest req = new AsyncLoadingRequest();
             req.path = path;
             req.userPath = userPath;
             req.type = type;
@@ -238,7 +238,7 @@ namespace WMResourcesInternal
                 return;
             }
 
-            AsyncLoadingRequset req = new AsyncLoadingRequset();
+            AsyncLoadingRequest req = new AsyncLoadingRequest();
             req.path = path;
             req.userPath = userPath;
             req.type = type;
@@ -261,7 +261,7 @@ namespace WMResourcesInternal
             bool removed = false;
             for (int i = 0; i < _asyncRequests.Count; i++)
             {
-                AsyncLoadingRequset req = _asyncRequests[i];
+                AsyncLoadingRequest req = _asyncRequests[i];
                 Object asset = null;
                 if (DoUpdateAsyncRequest(req, out asset))
                 {
@@ -277,7 +277,7 @@ namespace WMResourcesInternal
             }
         }
 
-        private bool DoUpdateAsyncRequest(AsyncLoadingRequset request, out Object asset)
+        private bool DoUpdateAsyncRequest(AsyncLoadingRequest request, out Object asset)
         {
             asset = null;
 
@@ -319,7 +319,7 @@ namespace WMResourcesInternal
             return true;
         }
 
-        private void HandleAsyncRequestDone(AsyncLoadingRequset request, Object asset)
+        private void HandleAsyncRequestDone(AsyncLoadingRequest request, Object asset)
         {
             if (asset)
             {

@@ -21,29 +21,29 @@ namespace WMResourcesInternal
             try
             {
                 string assetPath = GetAssetPath(path);
-                AssetBundle asstbundle = GetAssetBundle(assetPath);
-                if (asstbundle == null)
+                AssetBundle assetBundle = GetAssetBundle(assetPath);
+                if (assetBundle == null)
                 {
                     Debug.LogError("没有找到资源：" + assetPath);
                     return null;
                 }
 
                 string newpath = ProcessAssetPath(assetPath, type);//hand资源如果没有后缀会加载不到
-                UnityEngine.Object loadedasset = null;
+                UnityEngine.Object loadedAsset = null;
                 if (type != null)
                 {
-                    loadedasset = asstbundle.LoadAsset(newpath, type);
+                    loadedAsset = assetBundle.LoadAsset(newpath, type);
                 }
                 else
                 {
-                    loadedasset = asstbundle.LoadAsset(newpath);
+                    loadedAsset = assetBundle.LoadAsset(newpath);
                 }
 
-                if (loadedasset == null)
+                if (loadedAsset == null)
                 {
-                    Debug.LogError("没有在ab包中找到资源文件：" + assetPath + "，type：" + type + "，bundleName：" + asstbundle.name);
+                    Debug.LogError("没有在ab包中找到资源文件：" + assetPath + "，type：" + type + "，bundleName：" + assetBundle.name);
                 }
-                return loadedasset;
+                return loadedAsset;
             }
             catch (Exception e)
             {
