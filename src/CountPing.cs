@@ -58,8 +58,8 @@ public class CountPing : MonoBehaviour {
             }
             string ip = null;
 
-            foreach( var item1 in ips ) {
-                ip = item1.ToString();
+            foreach( var address in ips ) {
+                ip = address.ToString();
                 break;
             }
 
@@ -74,32 +74,32 @@ public class CountPing : MonoBehaviour {
     // 计算当前ping
     IEnumerator countPing( string area, string ip ) {
         Ping ping = new Ping( ip );
-        PingData tempPingData = new PingData();
-        tempPingData.pingTime = RpcClient.inst.ServerTime;
-        float tempTimeOut = m_timeOut;
+        PingData pingData = new PingData();
+        pingData.pingTime = RpcClient.inst.ServerTime;
+        float remainTimeOut = m_timeOut;
 
         // 每0.1秒，看看ping对象isDone属性是不是完成状态，完成状态赋值，如果超时还没有完成赋-1
         while( true ) {
             yield return new WaitForSeconds( 0.1f );
-            tempTimeOut -= 0.1f;
+            remainTimeOut -= 0.1f;
             if( ping.isDone ) {
-                tempPingData.time = ping.time;
-                tempPingData.isTimeOut = false;
+                pingData.time = ping.time;
+                pingData.isTimeOut = false;
                 break;
             }
 
-            if( tempTimeOut < 0 ) {
-                tempPingData.time = -1;
-                tempPingData.isTimeOut = true;
+            if( remainTimeOut < 0 ) {
+                pingData.time = -1;
+                pingData.isTimeOut = true;
                 break;
             }
         }
         ping.DestroyPing();
         // 将pingTime加入队列
-        m_areaData[area].Enqueue( (PingData)tempPingData );
+        m_areaData[area].Enqueue( pingData );
 
         // 加入最新的pingData
-        m_nowPingData[area] = tempPingData;
+        m_nowPingData[area] = pingData;
 
         if( m_areaData[area].Count > m_maxQueueCount )
             m_areaData[area].Dequeue();

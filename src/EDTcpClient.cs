@@ -115,29 +115,29 @@ public class EDTcpClient
     public bool EDBeginSend(ushort mainCmd, ushort subCmd, object msg) {
         try {
             if( _workStream != null && _workStream.CanWrite ) {
-                string str1 = WMJson.Serialize(msg);
+                string json = WMJson.Serialize(msg);
 
-                string str2 = str1;
+                string payload = json;
                 byte nowCompressType = TcpDefine.COMPRESSTYPE_NONE;
-                if( str1.Length > TcpDefine.COMPRESS_SIZE ) {
-                    str2 = ZlibCompress.CompressString( str1 );
-                    if( str2.Length > str1.Length ) { // 压缩了比没压缩还长，则采用原串。
-                        Debug.LogError( "警告：压缩后比原字符串还长，使用原字符串，不压缩！原字符串：" + str1 );
-                        str2 = str1;
+                if( json.Length > TcpDefine.COMPRESS_SIZE ) {
+                    payload = ZlibCompress.CompressString( json );
+                    if( payload.Length > json.Length ) { // 压缩了比没压缩还长，则采用原串。
+                        Debug.LogError( "警告：压缩后比原字符串还长，使用原字符串，不压缩！原字符串：" + json );
+                        payload = json;
                         nowCompressType = TcpDefine.COMPRESSTYPE_NONE;
                     } else {
                         nowCompressType = TcpDefine.COMPRESSTYPE_ZIP;
                     }
                 } else {
-                    str2 = str1;
+                    payload = json;
                     nowCompressType = TcpDefine.COMPRESSTYPE_NONE;
                 }
 
                 // 加密
-                byte[] data = Encoding.UTF8.GetBytes( str2 );
+                byte[] data = Encoding.UTF8.GetBytes( payload );
                 data = EncryptoPacket( data, (uint)data.Length, sendCryptType );
 
-                uint size = (uint)((long)TcpDefine.TCP_HEADSIZE + data.Length);
+                uint size = (uint)(TcpDefine.TCP_HEADSIZE + data.Length);
 
                 if( size > TcpDefine.TCP_PACKAGE_SIZE ) {
                     Debug.LogError( "error! 发送数据超长， 长度:" + size );
@@ -318,22 +318,22 @@ public class EDTcpClient
                     int index = 0;
                     byte version = ReadUInt8LE( _recvBuffer, index );
                     byte checkCode = ReadUInt8LE( _recvBuffer, index + 1 ); // byte
-                    byte responseType = ReadUInt8LE( _recvBuffer, index + 2 ); // 压缩类型
+                    byte compressType = ReadUInt8LE( _recvBuffer, index + 2 ); // 压缩类型
                     byte cryptType = ReadUInt8LE( _recvBuffer, index + 3 ); // 加密类型
                     index += 4;
                     ushort mainCmd = ReadUInt16LE( _recvBuffer, index );
                     ushort subCmd = ReadUInt16LE( _recvBuffer, index + 2 ); // ushort
                     index += 4;
-                    uint size1 = ReadUInt32LE( _recvBuffer, index );
+                    uint packageSize = ReadUInt32LE( _recvBuffer, index );
                     index += 8;
 
-                    if( size1 > TcpDefine.TCP_PACKAGE_SIZE ) {
-                        safeDisconnected( "数据包超长， 接收到包大小：" + size1 );
+                    if( packageSize > TcpDefine.TCP_PACKAGE_SIZE ) {
+                        safeDisconnected( "数据包超长， 接收到包大小：" + packageSize );
                         return;
                     }
 
-                    if( size1 < TcpDefine.TCP_HEADSIZE ) {
-                        safeDisconnected( "数据包非法，比包头还小，接收到包大小：" + size1 );
+                    if( packageSize < TcpDefine.TCP_HEADSIZE ) {
+                        safeDisconnected( "数据包非法，比包头还小，接收到包大小：" + packageSize );
                         return;
                     }
 
@@ -342,28 +342,28 @@ public class EDTcpClient
                         return;
                     }
 
-                    if( _recvSize < size1 ) break;
+                    if( _recvSize < packageSize ) break;
 
-                    byte code = computeCheckCode( _recvBuffer, size1 );
+                    byte code = computeCheckCode( _recvBuffer, packageSize );
                     if( code != checkCode ) { // 效验码错误
                         _recvSize = 0;
 						Debug.LogError("错误的数据包校验码:" + checkCode + "计算结果:" + code);
 						break;
                     }
 
-                    uint size = size1 - TcpDefine.TCP_HEADSIZE;
+                    uint size = packageSize - TcpDefine.TCP_HEADSIZE;
                     byte[] data = new byte[size];
 
                     Array.Copy( _recvBuffer, TcpDefine.TCP_HEADSIZE, data, 0, size );
 
                     data = DecryptoPacket( data, size, (TcpDefine.CRYPTOTYPE)cryptType );
 
-                    Array.Copy( _recvBuffer, size1, _recvBuffer, 0, _recvSize - size1 );
-                    _recvSize -= (int)size1;
+                    Array.Copy( _recvBuffer, packageSize, _recvBuffer, 0, _recvSize - packageSize );
+                    _recvSize -= (int)packageSize;
 
                     string outStr = Encoding.UTF8.GetString( data );
 
-                    if( responseType == TcpDefine.COMPRESSTYPE_ZIP ) { // 收到的数据的压缩方式（与发送无关，它与发送方的设定有关）
+                    if( compressType == TcpDefine.COMPRESSTYPE_ZIP ) { // 收到的数据的压缩方式（与发送无关，它与发送方的设定有关）
                         try {
                             outStr = ZlibCompress.DecompressString( outStr );
                         } catch( Exception e ) {
@@ -397,21 +397,21 @@ public class EDTcpClient
             _serverTime += increaseTimeMS;
     }
 
-    private byte ReadUInt8LE(byte[] bytes, int offsetSend) {
-        return bytes[offsetSend];
+    private byte ReadUInt8LE(byte[] bytes, int offset) {
+        return bytes[offset];
     }
-    private ushort ReadUInt16LE(byte[] bytes, int offsetSend) {
+    private ushort ReadUInt16LE(byte[] bytes, int offset) {
         return BitConverter.ToUInt16( new byte[] {
-            bytes[offsetSend],
-            bytes[offsetSend+1]
+            bytes[offset],
+            bytes[offset+1]
         }, 0 );
     }
-    private uint ReadUInt32LE(byte[] bytes, int offsetSend) {
+    private uint ReadUInt32LE(byte[] bytes, int offset) {
         return BitConverter.ToUInt32( new byte[] {
-            bytes[offsetSend],
-            bytes[offsetSend+1],
-            bytes[offsetSend+2],
-            bytes[offsetSend+3],
+            bytes[offset],
+            bytes[offset+1],
+            bytes[offset+2],
+            bytes[offset+3],
         }, 0 );
     }
     #endregion

@@ -11,7 +11,7 @@ public class EDTcpClientManager : MonoBehaviour
     private static object lock_msg = new object();
     public static bool canReconnct = true;
     public static EDTcpClientManager CreateTcpClient(GameObject goParent, string id, string ip, int port, WMCallBackVoid onConnectedSuccuss, WMCallBackVoid onDisconnected,
-    	WMCallBackVoid onReconnected, CallBackTcpReadData onRead, CallBackTcpReadData onBroadcastRead, CallBackTcpReadData onRequestClent)
+    	WMCallBackVoid onReconnected, CallBackTcpReadData onRead, CallBackTcpReadData onBroadcastRead, CallBackTcpReadData onRequestClient)
     {
         if (goParent == null)
         {
@@ -19,7 +19,7 @@ public class EDTcpClientManager : MonoBehaviour
             GameObject.DontDestroyOnLoad(goParent);
         }
         EDTcpClientManager manager = WMUtils.RequireComponent<EDTcpClientManager>(goParent);
-        manager.Init(id, ip, port, onConnectedSuccuss, onDisconnected, onReconnected, onRead, onBroadcastRead, onRequestClent);
+        manager.Init(id, ip, port, onConnectedSuccuss, onDisconnected, onReconnected, onRead, onBroadcastRead, onRequestClient);
         return manager;
     }
     public void DestroyThis()
@@ -29,9 +29,9 @@ public class EDTcpClientManager : MonoBehaviour
         _port = 0;
         _isFirstConnected = true;
 
-        if (_tempCor != null) StopCoroutine(_tempCor);
+        if (_connectTimerCor != null) StopCoroutine(_connectTimerCor);
         if (_reconnectCor != null) StopCoroutine(_reconnectCor);
-        _tempCor = null;
+        _connectTimerCor = null;
         _reconnectCor = null;
         isReConnecting = false;
 
@@ -82,7 +82,7 @@ public class EDTcpClientManager : MonoBehaviour
     }
     float reconnectInterval = 1;
     bool _isFirstConnected = true;
-    void Init(string id, string ip, int port, WMCallBackVoid onConncectSuccuss, WMCallBackVoid onDisconnected,
+    void Init(string id, string ip, int port, WMCallBackVoid onConnectSuccuss, WMCallBackVoid onDisconnected,
     	WMCallBackVoid onReconnected, CallBackTcpReadData onRead, CallBackTcpReadData onBroadcastRead, CallBackTcpReadData onRequestClient)
     {
         _id = id;
@@ -90,7 +90,7 @@ public class EDTcpClientManager : MonoBehaviour
         _port = port;
         _beginConnect(
             ()=>{
-                if(onConncectSuccuss != null) onConncectSuccuss();
+                if(onConnectSuccuss != null) onConnectSuccuss();
             },
             ()=>{
                 if(onReconnected != null) onReconnected();
@@ -143,7 +143,7 @@ public class EDTcpClientManager : MonoBehaviour
         _internalDisconnected = null;
         _internalRead = null;
         _internalBroadcastRead = null;
-        _internalRequestClentRead = null;
+        _internalRequestClientRead = null;
     }
     WMCallBackVoid _internalConnectSuccuss;
     WMCallBackVoid _internalReConnectedSuccuss;
@@ -152,10 +152,10 @@ public class EDTcpClientManager : MonoBehaviour
 
     CallBackTcpReadData _internalRead;
     CallBackTcpReadData _internalBroadcastRead;
-    CallBackTcpReadData _internalRequestClentRead;
+    CallBackTcpReadData _internalRequestClientRead;
 
     void _beginConnect(WMCallBackVoid internalConnectSuccuss,WMCallBackVoid internalReConnectedSuccuss, WMCallBackVoid internalConnectFail, WMCallBackVoid internalDisconnected,
-        CallBackTcpReadData internalRead, CallBackTcpReadData internalBroadcastRead, CallBackTcpReadData internalRequestClentRead)
+        CallBackTcpReadData internalRead, CallBackTcpReadData internalBroadcastRead, CallBackTcpReadData internalRequestClientRead)
     {
         _internalConnectSuccuss = internalConnectSuccuss;
         _internalReConnectedSuccuss = internalReConnectedSuccuss;
@@ -164,7 +164,7 @@ public class EDTcpClientManager : MonoBehaviour
 
         _internalRead = internalRead;
         _internalBroadcastRead = internalBroadcastRead;
-        _internalRequestClentRead = internalRequestClentRead;
+        _internalRequestClientRead = internalRequestClientRead;
         BeginConnectWithTimeout();
 
     }
@@ -185,10 +185,10 @@ public class EDTcpClientManager : MonoBehaviour
             {
                 this.OnDisConnected(connectionId, errmsg);
             });
-        if (_tempCor != null) StopCoroutine(_tempCor);
-        _tempCor = StartCoroutine(startConnectTimer(_connectionId));
+        if (_connectTimerCor != null) StopCoroutine(_connectTimerCor);
+        _connectTimerCor = StartCoroutine(startConnectTimer(_connectionId));
     }
-    Coroutine _tempCor;
+    Coroutine _connectTimerCor;
     int _connectTimeout = 5;//秒
 
     IEnumerator startConnectTimer(string connectionId)
@@ -199,7 +199,7 @@ public class EDTcpClientManager : MonoBehaviour
             Debug.Log("连接已经响应，删除连接超时计时器，连接ID：" + connectionId);
             yield break;
         }
-        _tempCor = null;
+        _connectTimerCor = null;
         Debug.LogError("EDTcpClientManager: 连接超时，大于" + _connectTimeout + "秒");
         OnConnectRst(connectionId, false);
     }
@@ -361,9 +361,9 @@ public class EDTcpClientManager : MonoBehaviour
                     }
                     else if(_lstReadMsgs[i].mainCmd == TcpDefine.TCP_MAIN_CMD_KN && _lstReadMsgs[i].subCmd == TcpDefine.TCP_REQUEST_CLIENT)
                     {
-                        if(_internalRequestClentRead != null)
+                        if(_internalRequestClientRead != null)
                         {
-                            _internalRequestClentRead(_lstReadMsgs[i]);
+                            _internalRequestClientRead(_lstReadMsgs[i]);
                         }
                     }
                     else

@@ -25,9 +25,9 @@ public class RpcClient : MonoBehaviour
         {
             if (_inst == null)
             {
-                GameObject NSObj = new GameObject("RpcClient");
-                _inst = NSObj.AddComponent<RpcClient>();
-                UnityEngine.Object.DontDestroyOnLoad(NSObj);
+                GameObject go = new GameObject("RpcClient");
+                _inst = go.AddComponent<RpcClient>();
+                UnityEngine.Object.DontDestroyOnLoad(go);
             }
             return _inst;
         }
@@ -539,7 +539,7 @@ public class RpcClient : MonoBehaviour
         {
             yield return new WaitForSeconds(_checkInterval);
 
-            List<RpcRequest> rstList = new List<RpcRequest>();
+            List<RpcRequest> timedOutRequests = new List<RpcRequest>();
             //遍历_dicRequest去处理超时的请求
             foreach (KeyValuePair<string, RpcRequest> kv in _dicRequest)
             {
@@ -551,36 +551,36 @@ public class RpcClient : MonoBehaviour
                 }
                 if (WMUtils.Tick - request.__sendTime > timeout)
                 {
-                    rstList.Add(request);
+                    timedOutRequests.Add(request);
                 }
             }
 
-            if (rstList.Count > 0)
+            if (timedOutRequests.Count > 0)
             {
                 string dataMsg = "";
-                for (int i = 0; i < rstList.Count; i++)
+                for (int i = 0; i < timedOutRequests.Count; i++)
                 {
-                    if (_dicRequest.ContainsKey(rstList[i].sendId))
+                    if (_dicRequest.ContainsKey(timedOutRequests[i].sendId))
                     {
-                        dataMsg += ("\n" + rstList[i].rpcCmd + " : " + rstList[i].sendId + ";");
-                        _dicRequest.Remove(rstList[i].sendId);
+                        dataMsg += ("\n" + timedOutRequests[i].rpcCmd + " : " + timedOutRequests[i].sendId + ";");
+                        _dicRequest.Remove(timedOutRequests[i].sendId);
                     }
                     else
                     {
-                        Debug.LogError("error! 没有这个sendId: " + rstList[i]);
+                        Debug.LogError("error! 没有这个sendId: " + timedOutRequests[i]);
                     }
                 }
 
 
-                Debug.LogError("【超时删除】此次删除的所有过期请求（数量：" + rstList.Count+"）：" + dataMsg + "\n\n");
+                Debug.LogError("【超时删除】此次删除的所有过期请求（数量：" + timedOutRequests.Count+"）：" + dataMsg + "\n\n");
 
                 //处理结果
-                for (int i = 0; i < rstList.Count; i++)
+                for (int i = 0; i < timedOutRequests.Count; i++)
                 {
-                    RpcRequest rpcR = rstList[i];
-                    ProcessResult(rpcR.rpcCmd, rpcR.__waitUUID, rpcR.cbError, "Client Time Out !");
+                    RpcRequest request = timedOutRequests[i];
+                    ProcessResult(request.rpcCmd, request.__waitUUID, request.cbError, "Client Time Out !");
                 }
-                rstList.Clear();
+                timedOutRequests.Clear();
             }
         }
     }
@@ -746,33 +746,32 @@ public class RpcClient : MonoBehaviour
     public void RpcShard(string rpcCmd, object data, WMCallBackobject cbSuccuss, WMCallBackString cbError)
     {
         RpcShard(rpcCmd, data, true, cbSuccuss, cbError);
-        return;
     }
 
     private void RpcShard(string rpcCmd, object data, bool needBack, WMCallBackobject cbSuccuss = null, WMCallBackString cbError = null)
     {
         string dataString = WMJson.Serialize(data);
-        int SIZE = (int)TcpDefine.TCP_PACKAGE_SIZE;
+        int shardSize = (int)TcpDefine.TCP_PACKAGE_SIZE;
 
-        if (dataString.Length <= SIZE)
+        if (dataString.Length <= shardSize)
         {
             RpcTcp(rpcCmd, data, needBack, false, null, cbSuccuss, cbError);
             return;
         }
 
         List<string> shardList = new List<string>();
-        int shardCount = Mathf.CeilToInt((float)dataString.Length / (float)SIZE);
-        int lastShardSize = dataString.Length % SIZE;
-        lastShardSize = lastShardSize == 0 ? SIZE : lastShardSize;
+        int shardCount = Mathf.CeilToInt((float)dataString.Length / shardSize);
+        int lastShardSize = dataString.Length % shardSize;
+        lastShardSize = lastShardSize == 0 ? shardSize : lastShardSize;
 
         for (int i = 0; i < shardCount; i++)
         {
-            int currentSize = SIZE;
+            int currentSize = shardSize;
             if (i == shardCount - 1)
             {
                 currentSize = lastShardSize;
             }
-            string currentData = dataString.Substring(SIZE * i, currentSize);
+            string currentData = dataString.Substring(shardSize * i, currentSize);
             shardList.Add(currentData);
         }
 
@@ -784,31 +783,31 @@ public class RpcClient : MonoBehaviour
         string frameRpcCmd = service + ".public_logic_common.on_processShardData";
 
         //本次分片数据的唯一标识
-        string defaultOptions = System.Guid.NewGuid().ToString();
+        string dataId = System.Guid.NewGuid().ToString();
 
         for (int i = 0; i < shardList.Count; i++)
         {
 
             //协议头
-            Dictionary<string, object> mData = new Dictionary<string, object>();
-            mData["dataId"] = defaultOptions;
-            mData["index"] = i;
-            mData["shard"] = shardList[i];
+            Dictionary<string, object> shardData = new Dictionary<string, object>();
+            shardData["dataId"] = dataId;
+            shardData["index"] = i;
+            shardData["shard"] = shardList[i];
 
             //第一个数据块发送实际的业务命令
             if (0 == i)
             {
-                mData["count"] = shardCount;
-                mData["realRpcCmd"] = rpcCmd;
+                shardData["count"] = shardCount;
+                shardData["realRpcCmd"] = rpcCmd;
             }
 
             if (i != shardList.Count - 1)
             {
-                RpcTcp(frameRpcCmd, mData, false, false, null, null, null);
+                RpcTcp(frameRpcCmd, shardData, false, false, null, null, null);
             }
             else
             {
-                RpcTcp(frameRpcCmd, mData, needBack, false, null, cbSuccuss, cbError);
+                RpcTcp(frameRpcCmd, shardData, needBack, false, null, cbSuccuss, cbError);
             }
         }
     }
@@ -835,20 +834,20 @@ public class RpcClient : MonoBehaviour
             return null;
         }
 
-        string internelWaitUUID = null;
+        string internalWaitUUID = null;
         if (needWait)
         {
-            internelWaitUUID = SafeCallShowInfo("");
+            internalWaitUUID = SafeCallShowInfo("");
         }
 
         if (_tcpM == null || !_tcpM.IsConnected)
         {
             Debug.LogError("ERROR！还没有连接成功！");
-            ProcessResult(rpcCmd, internelWaitUUID, cbError, "ERROR: NOT CONNECTED");
+            ProcessResult(rpcCmd, internalWaitUUID, cbError, "ERROR: NOT CONNECTED");
             return null;
         }
 
-        RpcRequest sendData = new RpcRequest(_language, _uid, _token, needBack, rpcCmd, data, internelWaitUUID, options, cbSuccuss, cbError);
+        RpcRequest sendData = new RpcRequest(_language, _uid, _token, needBack, rpcCmd, data, internalWaitUUID, options, cbSuccuss, cbError);
 
         Dictionary<string, object> dic = sendData.serialize();
 
@@ -857,7 +856,7 @@ public class RpcClient : MonoBehaviour
         if (!_tcpM.Send(TCP_CLIENT_RPC_CMD.MAIN_CMD, TCP_CLIENT_RPC_CMD.SUB_COMMON_CMD, dic))
         {
             Debug.LogError("TCP模块发送失败！");
-            ProcessResult(rpcCmd, internelWaitUUID, cbError, "ERROR: SEND ERROR");
+            ProcessResult(rpcCmd, internalWaitUUID, cbError, "ERROR: SEND ERROR");
             return null;
         }
 
@@ -867,7 +866,7 @@ public class RpcClient : MonoBehaviour
             if (_dicRequest.ContainsKey(sendData.sendId))
             {
                 Debug.LogError("此sendId正在请求中，sendId: " + sendData.sendId);
-                ProcessResult(rpcCmd, internelWaitUUID, cbError, "ERROR: REPEAT SENDID");
+                ProcessResult(rpcCmd, internalWaitUUID, cbError, "ERROR: REPEAT SENDID");
                 return null;
             }
             _dicRequest[sendData.sendId] = sendData;
@@ -875,7 +874,7 @@ public class RpcClient : MonoBehaviour
         else
         {
             // 移除转圈
-            ProcessResult(rpcCmd, internelWaitUUID, null, "");
+            ProcessResult(rpcCmd, internalWaitUUID, null, "");
 
             if (cbSuccuss != null)
             {
@@ -924,15 +923,15 @@ public class RpcClient : MonoBehaviour
     /// 框架内部，处理返回结果
     /// </summary>
     /// <param name="rpcCmd">命令关键字</param>
-    /// <param name="internelWaitUUID">显示提示对话框的uuid</param>
+    /// <param name="internalWaitUUID">显示提示对话框的uuid</param>
     /// <param name="cbError">请求错误时执行的回调</param>
     /// <param name="cbErrorMsg">回调的参数</param>
-    private void ProcessResult(string rpcCmd, string internelWaitUUID, WMCallBackString cbError, string cbErrorMsg)
+    private void ProcessResult(string rpcCmd, string internalWaitUUID, WMCallBackString cbError, string cbErrorMsg)
     {
         // 移除旧的显示
-        if (internelWaitUUID != null)
+        if (internalWaitUUID != null)
         {
-            SafeCallHideInfo(internelWaitUUID);
+            SafeCallHideInfo(internalWaitUUID);
         }
 
         // error
@@ -1136,16 +1135,16 @@ public class RpcClient : MonoBehaviour
     {
         _setNetProgress(0.2f, WMLanguageBuiltin.GetLoadedString(WMLanguageBuiltin.getVersionInfo));
 
-        string FirstVersionAdr = versionAddresses[_connVersionRetryCount % versionAddresses.Length];
-        string FirstVersionHost = FirstVersionAdr.Split(':')[0];
-        int FirstVersionPort = int.Parse(FirstVersionAdr.Split(':')[1]);
+        string versionAddress = versionAddresses[_connVersionRetryCount % versionAddresses.Length];
+        string versionHost = versionAddress.Split(':')[0];
+        int versionPort = int.Parse(versionAddress.Split(':')[1]);
 
-        DebugHelper.LogColor("从版本version服务器上获取Connector服务器信息，version地址：" + FirstVersionHost + ":" + FirstVersionPort, Color.green);
+        DebugHelper.LogColor("从版本version服务器上获取Connector服务器信息，version地址：" + versionHost + ":" + versionPort, Color.green);
 
         _connVersionRetryCount++;
         _getGateRetryCount++;
 
-        GetDicConnectorInfosFromVersion(FirstVersionHost, FirstVersionPort, version, _language,
+        GetDicConnectorInfosFromVersion(versionHost, versionPort, version, _language,
             () =>
             {
                 _setNetProgress(0.5f, WMLanguageBuiltin.GetLoadedString(WMLanguageBuiltin.fixSuccessStartScreening));
@@ -1341,8 +1340,7 @@ public class RpcClient : MonoBehaviour
         _getConnectorRetryCount++;
 
         // 通过获取到的Connector设置连接数据
-        ConnData sData = new ConnData(ConHost, ConPort, ConHttp, ConHttps);
-        _connData = sData;
+        _connData = new ConnData(ConHost, ConPort, ConHttp, ConHttps);
 
         _setNetProgress(0.7f, WMLanguageBuiltin.GetLoadedString(WMLanguageBuiltin.startConnectToConnector));
 
@@ -1371,12 +1369,12 @@ public class RpcClient : MonoBehaviour
             }
             else
             {
-                StartCoroutine(DelayTryTryConnectToConnector(ConHost, ConPort, ConHttp, ConHttps, cbSuccess, cbError));
+                StartCoroutine(DelayTryConnectToConnector(ConHost, ConPort, ConHttp, ConHttps, cbSuccess, cbError));
             }
         });
     }
 
-    private IEnumerator DelayTryTryConnectToConnector(string ConHost, int ConPort, int ConHttp, int ConHttps, WMCallBackVoid cbSuccess, WMCallBackString cbError)
+    private IEnumerator DelayTryConnectToConnector(string ConHost, int ConPort, int ConHttp, int ConHttps, WMCallBackVoid cbSuccess, WMCallBackString cbError)
     {
         yield return new WaitForSeconds(2);
         _setNetProgress(0.7f, WMLanguageBuiltin.GetLoadedString(WMLanguageBuiltin.tryReconnectToConnector));

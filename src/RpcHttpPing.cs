@@ -53,7 +53,7 @@ public class RpcHttpPing : MonoBehaviour
 
         while (alreadyPingTimes < TotalPingTimes)
         {
-            httPing(WMUtils.GetTimeStamp(false), httpHost, httpPort, device);
+            httpPing(WMUtils.GetTimeStamp(false), httpHost, httpPort, device);
             yield return new WaitForSeconds(IntervalTimes);
             alreadyPingTimes++;
         }
@@ -63,15 +63,15 @@ public class RpcHttpPing : MonoBehaviour
 
     
 
-    private static void httPing(long begainTimeStamp, string httpHost, int httpPort, string device)
+    private static void httpPing(long beginTimeStamp, string httpHost, int httpPort, string device)
     {
         _setNetProgress(0.53f, WMLanguageBuiltin.GetLoadedString(WMLanguageBuiltin.checkingLine));
         RpcClient.inst.RpcHttpWithOutInit(httpHost, httpPort, RpcCommon.RPC_PING_HTTP, null, true,false, (object rst) =>
         {
             long endTimeStamp = WMUtils.GetTimeStamp(false);
-            if (endTimeStamp - begainTimeStamp < TimeOut)
+            if (endTimeStamp - beginTimeStamp < TimeOut)
             {
-                dicListPingHttps[device].Add(endTimeStamp - begainTimeStamp);
+                dicListPingHttps[device].Add(endTimeStamp - beginTimeStamp);
                 DebugHelper.LogColor("httpPing(" + device + ") (" + httpHost + ") 成功", Color.green);
             }
             else
@@ -260,16 +260,16 @@ public class RpcHttpPing : MonoBehaviour
         //删除超时ping值
         foreach (KeyValuePair<string, List<long>> kvp in dicListPingHttps)
         {
-            List<long> listAll = new List<long>();
+            List<long> inTimePings = new List<long>();
             foreach (long val in kvp.Value)
             {
                 if (val < TimeOut)
                 {
-                    listAll.Add(val);
+                    inTimePings.Add(val);
                 }
             }
             kvp.Value.Clear();
-            kvp.Value.AddRange(listAll);
+            kvp.Value.AddRange(inTimePings);
         }
 
         DebugHelper.LogColor("删除过期ping值之后:" + WMJson.Serialize(dicListPingHttps), Color.green);
