@@ -20,8 +20,7 @@ public class AlertBoxMini : MonoBehaviour
 
     public static AlertBoxMini GetInstance()
     {
-        AlertBoxMini box = AlertManager.InstantiateAlert<AlertBoxMini>("AlertBoxMini");
-        return box;
+        return AlertManager.InstantiateAlert<AlertBoxMini>("AlertBoxMini");
     }
 
     public void Show(string msg)

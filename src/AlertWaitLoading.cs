@@ -18,7 +18,7 @@ public class AlertWaitLoading : MonoBehaviour
     int _overTime = 200;
     int _tick;
 
-    Coroutine _lateHiedCoroutine;
+    Coroutine _lateHideCoroutine;
 
     private static AlertWaitLoading _instance;
     public static AlertWaitLoading Instance
@@ -56,8 +56,8 @@ public class AlertWaitLoading : MonoBehaviour
 
 
 
-        if (_lateHiedCoroutine != null)
-            StopCoroutine(_lateHiedCoroutine);
+        if (_lateHideCoroutine != null)
+            StopCoroutine(_lateHideCoroutine);
         Debug.Log("call AlertWaitLoading, uuid:" + uuid);
         return uuid;
     }
@@ -73,13 +73,13 @@ public class AlertWaitLoading : MonoBehaviour
             _dicUUIDToTick.Remove(uuid);
         }
 
-        if (_lateHiedCoroutine != null)
-            StopCoroutine(_lateHiedCoroutine);
+        if (_lateHideCoroutine != null)
+            StopCoroutine(_lateHideCoroutine);
 
         if (!content.activeSelf)
             return;
 
-        _lateHiedCoroutine = StartCoroutine(lateHide());
+        _lateHideCoroutine = StartCoroutine(lateHide());
     }
 
 
