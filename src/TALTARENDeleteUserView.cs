@@ -16,7 +16,7 @@ public class TALTARENDeleteUserView : MonoBehaviour {
     public InputField inputPassword;
     string _username = "";
     string _bindedAddress = "";
-    WMCallBackVoid _onSucess;
+    WMCallBackVoid _onSuccess;
     WMCallBackVoid _onCancel;
     public static void Show(string username, string bindedAddress, WMCallBackVoid onSuccess,WMCallBackVoid onCancel)
     {
@@ -27,7 +27,7 @@ public class TALTARENDeleteUserView : MonoBehaviour {
     {
         _username = username;
         _bindedAddress = bindedAddress;
-        _onSucess = onSuccess;
+        _onSuccess = onSuccess;
         _onCancel = onCancel;
         this.inputUser.text = username;
         // An address containing @ is treated as e-mail and shown as it is; anything else goes
@@ -35,10 +35,10 @@ public class TALTARENDeleteUserView : MonoBehaviour {
         // bindedAddress must not be null here, since Contains is called on it before the empty
         // check.
         inputAddress.text = bindedAddress.Contains("@") ? bindedAddress : WMSDKUIManager.GetHidedPhone(bindedAddress);
-        checkAdress();
+        checkAddress();
     }
 
-    bool checkAdress()
+    bool checkAddress()
     {
         // A null or empty address shows the not-bound tip and returns false, which callers use to
         // skip their request.
@@ -52,7 +52,7 @@ public class TALTARENDeleteUserView : MonoBehaviour {
 
     public void OnClickGetVerifyCode()
     {
-        if (!checkAdress())
+        if (!checkAddress())
         {
             return ;
         }
@@ -81,7 +81,7 @@ public class TALTARENDeleteUserView : MonoBehaviour {
 
     public void OnClickConfirmDelete()
     {
-        if (!checkAdress())
+        if (!checkAddress())
         {
             return;
         }
@@ -93,16 +93,16 @@ public class TALTARENDeleteUserView : MonoBehaviour {
         dicReq["password"] = password;
         dicReq["destAddress"] = _bindedAddress;
         dicReq["verifyCode"] = verifyCode;
-        // Only errmeg decides failure; the result object is not inspected.
-        WMSDKUIManager.inst.Request("taltaren.logic_deleteUser.ajaxConfirmDelete", dicReq, new WMCallBackCommon((errmeg, objRst) => {
-            if (!string.IsNullOrEmpty(errmeg))
+        // Only errmsg decides failure; the result object is not inspected.
+        WMSDKUIManager.inst.Request("taltaren.logic_deleteUser.ajaxConfirmDelete", dicReq, new WMCallBackCommon((errmsg, objRst) => {
+            if (!string.IsNullOrEmpty(errmsg))
             {
-                WMSDKUIManager.inst.AlertTips(errmeg, true);
+                WMSDKUIManager.inst.AlertTips(errmsg, true);
                 return;
             }
-            if(_onSucess != null)
+            if(_onSuccess != null)
             {
-                _onSucess();
+                _onSuccess();
             }
         }));
     }

@@ -54,7 +54,7 @@ public class TALTARENDemo : MonoBehaviour
 
     public void OnClickPay()
     {
-        string appId = "1001";
+        string serverId = "1001";
         string userid = "userid";
         string goodsId = "goodsId";
         float amount = 0.01f;
@@ -62,7 +62,7 @@ public class TALTARENDemo : MonoBehaviour
         string goodsExtraInfo = "your custom info";
         string callbackUrl = "http://www.baidu.com";
         // The last argument is null, so no result callback is passed for the payment.
-        TALTAREN.Pay(appId, userid, goodsId, amount, goodsName, goodsExtraInfo, callbackUrl, null);
+        TALTAREN.Pay(serverId, userid, goodsId, amount, goodsName, goodsExtraInfo, callbackUrl, null);
     }
 
     public void OnClickInitPush()

@@ -15,7 +15,7 @@ public class TALTARENLoginAlertInfo : MonoBehaviour {
     public GameObject goContent;
     public Text textInfo;
     static TALTARENLoginAlertInfo _inst;
-    Coroutine _tempCor;
+    Coroutine _destroyCor;
     WMCallBackVoid _onClick;
 	// Use this for initialization
 	void Start () {
@@ -78,11 +78,11 @@ public class TALTARENLoginAlertInfo : MonoBehaviour {
         this.textInfo.text = info;
         // Stopping the old timer means that repeated Show calls keep the banner up for three
         // seconds after the latest call, not the first.
-        if (_tempCor != null)
+        if (_destroyCor != null)
         {
-            StopCoroutine(_tempCor);
+            StopCoroutine(_destroyCor);
         }
-        _tempCor = StartCoroutine(delayDestroy());
+        _destroyCor = StartCoroutine(delayDestroy());
     }
 
     IEnumerator delayDestroy()
@@ -96,7 +96,7 @@ public class TALTARENLoginAlertInfo : MonoBehaviour {
         // Cleared right away rather than in OnComplete, so a Show during the 0.3 s exit slide
         // builds a new banner instead of reusing this one.
         _inst = null;
-        _tempCor = null;
+        _destroyCor = null;
     }
 
     /// <summary>

@@ -55,12 +55,12 @@ public class TALTARENLoginFloatWindow : MonoBehaviour
             var list = WMJson.Deserialize(str) as List<object>;
             for (int i = 0; i < list.Count; i++)
             {
-                var dt = list[i] as List<object>;
-                int ind = 0;
-                var isShow = dt[ind++].ToString() == "1";
-                var title = dt[ind++].ToString();
-                var icon = dt[ind++].ToString();
-                var url = dt[ind++].ToString();
+                var game = list[i] as List<object>;
+                int field = 0;
+                var isShow = game[field++].ToString() == "1";
+                var title = game[field++].ToString();
+                var icon = game[field++].ToString();
+                var url = game[field++].ToString();
 
                 if (isShow)
                 {

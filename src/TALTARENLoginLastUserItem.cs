@@ -26,9 +26,9 @@ public class TALTARENLoginLastUserItem : MonoBehaviour
             rectTrans.localScale = Vector3.one;
             rectTrans.eulerAngles = Vector3.zero;
         }
-        var dlg = prefabInst.GetComponent<TALTARENLoginLastUserItem>();
-        dlg.Init(username, onClickItem);
-        return dlg;
+        var item = prefabInst.GetComponent<TALTARENLoginLastUserItem>();
+        item.Init(username, onClickItem);
+        return item;
     }
 
     void Init(string username, WMCallBackString onClickItem)

@@ -71,7 +71,7 @@ public class TALTARENLoginOnlineChecker : MonoBehaviour
             {
                 if (WMSDKUIHelper.IsBusy || TALTARENLoginAlertGuestMode.inst != null)
                 {
-                    yield return new WaitForSeconds(5);
+                    yield return new WaitForSeconds(CHECK_INTERVAL);
                     continue;
                 }
 
@@ -99,7 +99,7 @@ public class TALTARENLoginOnlineChecker : MonoBehaviour
             {
                 if (WMSDKUIHelper.IsBusy || TALTARENLoginAlertGuestMode.inst != null)
                 {
-                    yield return new WaitForSeconds(5);
+                    yield return new WaitForSeconds(CHECK_INTERVAL);
                     continue;
                 }
 
@@ -169,9 +169,9 @@ public class TALTARENLoginOnlineChecker : MonoBehaviour
     {
         get
         {
-            var s = WMUtilTime.TimeMan();
-            var time = (int.Parse(s.Split(' ')[1].Split(':')[0]));
-            return time >= 8 && time < 22;
+            var timeMan = WMUtilTime.TimeMan();
+            var hour = int.Parse(timeMan.Split(' ')[1].Split(':')[0]);
+            return hour >= 8 && hour < 22;
         }
     }
 

@@ -18,14 +18,14 @@ public class TALTARENLoginView : MonoBehaviour {
     private Dictionary<string,string> _dicUserRecords = new Dictionary<string, string>();//用户名-密码加密
     private void Init()
     {
-        var usernamePasswordCook = WMSDKUIManager.inst.GetLoginCookie(false);
-        if (usernamePasswordCook["username"] != "")
+        var usernamePasswordCookie = WMSDKUIManager.inst.GetLoginCookie(false);
+        if (usernamePasswordCookie["username"] != "")
         {
-            inputUser.text = usernamePasswordCook["username"];
+            inputUser.text = usernamePasswordCookie["username"];
         }
-        if (usernamePasswordCook["password"] != "")
+        if (usernamePasswordCookie["password"] != "")
         {
-            inputPass.text = usernamePasswordCook["password"];
+            inputPass.text = usernamePasswordCookie["password"];
         }
         /**
          * 自动填充输入框的用户名密码-密码根据用户名的本地缓存

@@ -10,10 +10,10 @@ public class TALTARENOtherGameItem : MonoBehaviour {
     public static void Show(Transform parent, string gameName, string iconFile, string url)
     {
         GameObject go = GameObject.Instantiate<GameObject>(Resources.Load<GameObject>("TALTARENLoginPrefabs/TALTARENOtherGameItem"));
-        var scpt = go.GetComponent<TALTARENOtherGameItem>();
+        var item = go.GetComponent<TALTARENOtherGameItem>();
         go.transform.SetParent(parent);
         go.transform.localScale = Vector3.one;
-        scpt.Init(gameName, iconFile, url);
+        item.Init(gameName, iconFile, url);
     }
     private void Init(string gameName, string iconFile, string url)
     {

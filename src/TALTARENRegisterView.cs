@@ -81,8 +81,7 @@ public class TALTARENRegisterView : MonoBehaviour {
                 WMSDKUIManager.inst.SaveLoginCookie(false, rstUsername, password);
 
                 //正常完成注册登陆
-                var _needBind = _isRegisterWithoutLoginBind;
-                WMSDKUIManager.inst.DoLoginComplete(rstUsername, false, _needBind);
+                WMSDKUIManager.inst.DoLoginComplete(rstUsername, false, _isRegisterWithoutLoginBind);
             }
         }));
     }

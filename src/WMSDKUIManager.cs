@@ -212,7 +212,6 @@ public class WMSDKUIManager : MonoBehaviour {
 			return;
 		}
 		callback(true);
-		return;
 	}
 	#endregion
 
@@ -299,7 +298,7 @@ public class WMSDKUIManager : MonoBehaviour {
 							return;
 						}
 
-						if (TALTARENLoginOnlineChecker.GetNonageSeconds(username) >= 90 * 60) {
+						if (TALTARENLoginOnlineChecker.GetNonageSeconds(username) >= TALTARENLoginOnlineChecker.NonageTimeoutS) {
 							//超时
 							string tips = "您今日的累计游戏体验时长已达到限定时间，您将被强制下线休息，请合理安排游戏时间，做适当身体活动。";
 							WMSDKUIHelper.FinishWithSafeCallback(TALTARENFinishType.FinishLogin, tips, null);
@@ -371,11 +370,11 @@ public class WMSDKUIManager : MonoBehaviour {
 
     #region PHONE
     public static string GetHidedPhone (string phone) {
-        var num = 4;
-		if (phone.Length < num) {
+        var hiddenCount = 4;
+		if (phone.Length < hiddenCount) {
 			return "****";
 		} else {
-			return phone.Substring(0, phone.Length - num) + "****";
+			return phone.Substring(0, phone.Length - hiddenCount) + "****";
 		}
     }
     #endregion //PHONE
