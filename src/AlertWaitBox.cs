@@ -56,20 +56,20 @@ public class AlertWaitBox : MonoBehaviour
             return;
         }
 
-        List<AlertWaitData> tempDataAlertWaitDatas = new List<AlertWaitData>();
+        List<AlertWaitData> matchedWaitDatas = new List<AlertWaitData>();
         for (int i = 0; i < _queueWaitUUID.Count; i++)
         {
             if (_queueWaitUUID[i].uuid == uuid)
             {
-                tempDataAlertWaitDatas.Add(_queueWaitUUID[i]);
+                matchedWaitDatas.Add(_queueWaitUUID[i]);
             }
         }
 
-        for (int i = 0; i < tempDataAlertWaitDatas.Count; i++)
+        for (int i = 0; i < matchedWaitDatas.Count; i++)
         {
-            _queueWaitUUID.Remove(tempDataAlertWaitDatas[i]);
+            _queueWaitUUID.Remove(matchedWaitDatas[i]);
         }
-        tempDataAlertWaitDatas.Clear();
+        matchedWaitDatas.Clear();
 
         if (_queueWaitUUID.Count == 0)
         {

@@ -42,7 +42,7 @@ public class WMDragCtrl : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
     /// <summary>
     /// The pending reset coroutine, kept so a new drag can stop it.
     /// </summary>
-    private Coroutine _tempCor;
+    private Coroutine _resetCor;
 
     /// <summary>
     /// Adds the component if absent and caches the nearest parent ScrollRect and Canvas; calling
@@ -78,11 +78,11 @@ public class WMDragCtrl : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
         }
 
         // 拖动开始时就不执行OnDropTo
-        if (_tempCor != null)
+        if (_resetCor != null)
         {
             // Left running, the reset would also clear isDragging and _canDragMove in the middle
             // of the new drag.
-            StopCoroutine(_tempCor);
+            StopCoroutine(_resetCor);
         }
         isDragging = true;
         _canDragMove = false;
@@ -166,7 +166,7 @@ public class WMDragCtrl : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
         
         // Deferred by a frame so that a drop reported during this release has already set
         // _isDropToOther before the check.
-        _tempCor = StartCoroutine(resetDragStatus());
+        _resetCor = StartCoroutine(resetDragStatus());
     }
 
     private IEnumerator resetDragStatus()
@@ -184,7 +184,7 @@ public class WMDragCtrl : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
         isDragging = false;
         _canDragMove = false;
         _isDropToOther = false;
-        _tempCor = null;
+        _resetCor = null;
     }
 
     public void OnDropTo(GameObject dropObj, int flag)

@@ -96,29 +96,29 @@ public class WMUtilPath
             return null;
         }
         #region 确定ABName
-        // With rootDir Assets/ResourcesHot/, rootName becomes ResourcesHot and tmpName is the part
+        // With rootDir Assets/ResourcesHot/, rootName becomes ResourcesHot and subPath is the part
         // of the path below the root.
-        var tmpName = assetPath.Replace(rootDir, "");
+        var subPath = assetPath.Replace(rootDir, "");
         var rootName = rootDir.Substring(0, rootDir.Length - 1);
         rootName = Path.GetFileName(rootName);
 
         string dirName = "";
         //如果是MP4视频，每个视频一个AssetBundle
-        if (tmpName.EndsWith(MP4Ext))
+        if (subPath.EndsWith(MP4Ext))
         {
             // Each video gets its own name without the .ab extension: MP4/intro.mp4 becomes
             // resourceshot_mp4_intro.mp4.
-            dirName = tmpName.Replace("/", "_");
+            dirName = subPath.Replace("/", "_");
             return (rootName + "_" + dirName).ToLower();
         }
 
         //否则当前子级1级目录作为一个AssetBundle，根目录下的文件夹。
-        if (tmpName.Contains("/"))
+        if (subPath.Contains("/"))
         {
             // Other assets share one bundle per first-level folder, so UI/Login/btn.png becomes
             // resourceshot_ui.ab. A file directly in the root has an empty folder part, giving
             // resourceshot_.ab.
-            dirName = tmpName.Substring(0, tmpName.IndexOf("/"));
+            dirName = subPath.Substring(0, subPath.IndexOf("/"));
         }
         //如果是以.unity结尾的文件，那么绝不会和目录冲突，可以直接后缀加上unity。
         if (assetPath.EndsWith(".unity"))

@@ -161,9 +161,9 @@ public class WMUtilTime
         // Expects the exact layout TimeManVerify checks; a missing space or field throws
         // IndexOutOfRangeException, and non-digits make int.Parse throw FormatException.
         string[] strTime = timeMan.Split(' ');
-        string[] strMonth = strTime[0].Split('-');
-        string[] strDay = strTime[1].Split(':');
-        DateTime targetTime = new System.DateTime(int.Parse(strMonth[0]), int.Parse(strMonth[1]), int.Parse(strMonth[2]), int.Parse(strDay[0]), int.Parse(strDay[1]), int.Parse(strDay[2]),0);
+        string[] dateParts = strTime[0].Split('-');
+        string[] timeParts = strTime[1].Split(':');
+        DateTime targetTime = new System.DateTime(int.Parse(dateParts[0]), int.Parse(dateParts[1]), int.Parse(dateParts[2]), int.Parse(timeParts[0]), int.Parse(timeParts[1]), int.Parse(timeParts[2]),0);
         long targetTimeTicks = targetTime.Ticks;
         DateTime zoneZeroTime = new System.DateTime(1970, 1, 1, zoneOffset, 0, 0, 0);
         long zoneZeroTimeTicks = zoneZeroTime.Ticks;
@@ -218,24 +218,24 @@ public class WMUtilTime
             UnityEngine.Debug.LogError("必须用空格分隔为2个字符串");
             return false;
         }
-        string[] strMonth = strTime[0].Split('-');
-        string[] strDay = strTime[1].Split(':');
-        if(strMonth.Length!=3)
+        string[] dateParts = strTime[0].Split('-');
+        string[] timeParts = strTime[1].Split(':');
+        if(dateParts.Length!=3)
         {
             UnityEngine.Debug.LogError("必须被-号分隔为3个字符串");
             return false;
         }
-        if(strDay.Length!=3)
+        if(timeParts.Length!=3)
         {
             UnityEngine.Debug.LogError("必须被:号分隔成3个字符串");
             return false;
         }
-        if (strMonth[0].Length!=4|| strMonth[1].Length != 2 || strMonth[2].Length != 2)
+        if (dateParts[0].Length!=4|| dateParts[1].Length != 2 || dateParts[2].Length != 2)
         {
             UnityEngine.Debug.LogError("有项目长度不正确");
             return false;
         }
-        if (strDay[0].Length != 2 || strDay[1].Length != 2 || strDay[2].Length != 2)
+        if (timeParts[0].Length != 2 || timeParts[1].Length != 2 || timeParts[2].Length != 2)
         {
             UnityEngine.Debug.LogError("有项目长度不正确");
             return false;
